@@ -1,0 +1,15 @@
+#!/usr/bin/env bash
+# Builds the solution and runs the xunit tests under Mono (windows under Xvfb).
+set -eo pipefail
+cd "$(dirname "$0")/.."
+dotnet build IxroFen.slnx -c Release -nologo -v q
+packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
+runner="$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
+export MONO_IOMAP=all
+xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" tests/bin/Release/net48/Tests.dll -noshadow -parallel none "$@" 2>&1 | tee /tmp/xunit-output.txt
+summary=$(grep -E "Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+" /tmp/xunit-output.txt | tail -1)
+total=$(echo "$summary" | sed -E 's/.*Total: ([0-9]+).*/\1/')
+failed=$(echo "$summary" | sed -E 's/.*Failed: ([0-9]+).*/\1/')
+skipped=$(echo "$summary" | sed -E 's/.*Skipped: ([0-9]+).*/\1/')
+echo "$((total - failed - skipped)) passed, $failed failed, $skipped skipped"
+[ "$failed" = "0" ] && [ -n "$total" ] && [ "$total" != "0" ]
