@@ -4,7 +4,7 @@ using System.Security;
 
 namespace SendMail
 {
-    public class SendMail
+    public partial class SendMail
     {
     }
 }
@@ -37,4 +37,8 @@ internal class Module
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern uint SetErrorMode(uint p0);
+
+    [DllImport("kernel32.dll", CharSet = CharSet.Ansi, ExactSpelling = true)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void* GetProcAddress(HINSTANCE__* p0, string p1);
 }

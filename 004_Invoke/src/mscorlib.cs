@@ -34,14 +34,16 @@ namespace Invoke
 }
 internal class Module
 {
-	[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+	[DllImport("kernel32.dll"), MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
 	public static unsafe extern HINSTANCE__ * LoadLibraryW(ushort *p0);
-	[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+	[DllImport("kernel32.dll"), MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
 	public static unsafe extern int FreeLibrary(HINSTANCE__ *p0);
-	[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+	[DllImport("oleaut32.dll"), MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
 	public static unsafe extern void SysFreeString(ushort *p0);
-	[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+	[DllImport("oleaut32.dll"), MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
 	public static unsafe extern ushort *SysAllocString(ushort *p0);
 	[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
 	public static unsafe extern int h(void *p0, uint p1, void *p2);
+	[DllImport("kernel32.dll", CharSet = CharSet.Ansi, ExactSpelling = true), SuppressUnmanagedCodeSecurity]
+	public static unsafe extern void *GetProcAddress(HINSTANCE__ *p0, string p1);
 }

@@ -151,7 +151,7 @@ namespace Zenrevex.InaCryptCompress {
         public void EncodeBegin() {
             m_Crypt = null;
             if((m_Action & Action.crypt) != 0) {
-                m_Crypt = new Crypt(m_CryptMode, m_Password);
+                m_Crypt = new Crypt(m_CryptMode, m_Password, m_RijndaelKeySize);
                 m_Crypt.EncryptBegin();
             }
 
@@ -189,7 +189,7 @@ namespace Zenrevex.InaCryptCompress {
         }
         internal byte[] EncodeData(byte[] data) {
             if((m_Action & Action.crypt) != 0) {
-                Crypt crypt = new Crypt(m_CryptMode, m_Password);
+                Crypt crypt = new Crypt(m_CryptMode, m_Password, m_RijndaelKeySize);
                 data = crypt.Encrypt(data);
             }
             if((m_Action & Action.compress) != 0) {
@@ -222,7 +222,7 @@ namespace Zenrevex.InaCryptCompress {
         public void DecodeBegin() {
             m_Crypt = null;
             if((m_Action & Action.crypt) != 0) {
-                m_Crypt = new Crypt(m_CryptMode, m_Password);
+                m_Crypt = new Crypt(m_CryptMode, m_Password, m_RijndaelKeySize);
                 m_Crypt.DecryptBegin();
             }
             m_Compress = null;
@@ -263,7 +263,7 @@ namespace Zenrevex.InaCryptCompress {
                 data = compress.Inflate(data);
             }
             if((m_Action & Action.crypt) != 0) {
-                Crypt crypt = new Crypt(m_CryptMode, m_Password);
+                Crypt crypt = new Crypt(m_CryptMode, m_Password, m_RijndaelKeySize);
                 data = crypt.Decrypt(data);
             }
             return data;
@@ -293,7 +293,7 @@ namespace Zenrevex.InaCryptCompress {
         public void EncodeFile(string sourceFile, string codeFile) {
             Crypt crypt = null;
             if((m_Action & Action.crypt) != 0) {
-                crypt = new Crypt(m_CryptMode, m_Password);
+                crypt = new Crypt(m_CryptMode, m_Password, m_RijndaelKeySize);
                 crypt.EncryptBegin();
             }
             Compress compress = null;
@@ -338,7 +338,7 @@ namespace Zenrevex.InaCryptCompress {
         public void DecodeFile(string codeFile, string decodeFile) {
             Crypt crypt = null;
             if ((m_Action & Action.crypt) != 0) {
-                crypt = new Crypt(m_CryptMode, m_Password);
+                crypt = new Crypt(m_CryptMode, m_Password, m_RijndaelKeySize);
                 crypt.DecryptBegin();
             }
             Compress compress = null;
