@@ -1,0 +1,197 @@
+// Stand-in for the Borland Data Provider (namespaces Borland.Data.Provider and Borland.Data.Common), written
+// from its caller in 001_IxroFen (Imuis213.cs). It hands every call on to System.Data.Odbc; the SQL is
+// passed on as written.
+//
+// Connection mapping: Imuis213.cs builds "Provider=interbase;Assembly=..;Database=<server>:<folder>\adm\
+// <NAME>.<GDB|IB>;UserName=<user>;Password=<password>;". The database file's name without folder and
+// extension (MWSYS for the system database, MWnnnnnn for an administration) names the ODBC data source;
+// the server and folder are left to that DSN, Provider and Assembly are not used:
+//   "DSN=<NAME>;UID=<UserName>;PWD=<Password>".
+// ODBC errors surface as Borland.Data.Common.BdpException, which the caller catches.
+using System;
+using System.Data;
+using System.Data.Odbc;
+using Borland.Data.Common;
+
+namespace Borland.Data.Common
+{
+    public class BdpException : System.Data.Common.DbException
+    {
+        public BdpException(string message, Exception inner) : base(message, inner) { }
+
+        internal static BdpException From(OdbcException e)
+        {
+            return new BdpException(e.Message, e);
+        }
+    }
+}
+
+namespace Borland.Data.Provider
+{
+    public class BdpConnection
+    {
+        internal readonly OdbcConnection Odbc = new OdbcConnection();
+
+        public BdpConnection(string connectionString)
+        {
+            string dsn = "", uid = "", pwd = "";
+            foreach (string part in connectionString.Split(';'))
+            {
+                int eq = part.IndexOf('=');
+                if (eq < 0)
+                {
+                    continue;
+                }
+                string val = part.Substring(eq + 1).Trim();
+                switch (part.Substring(0, eq).Trim().ToUpperInvariant())
+                {
+                    case "DATABASE":
+                        string file = val.Substring(val.LastIndexOfAny(new[] { '\\', '/', ':' }) + 1);
+                        int dot = file.LastIndexOf('.');
+                        dsn = dot < 0 ? file : file.Substring(0, dot);
+                        break;
+                    case "USERNAME": uid = val; break;
+                    case "PASSWORD": pwd = val; break;
+                }
+            }
+            Odbc.ConnectionString = "DSN=" + Quote(dsn) + ";UID=" + Quote(uid) + ";PWD=" + Quote(pwd);
+        }
+
+        public ConnectionState State
+        {
+            get { return Odbc.State; }
+        }
+
+        public void Open()
+        {
+            try
+            {
+                Odbc.Open();
+            }
+            catch (OdbcException e)
+            {
+                throw BdpException.From(e);
+            }
+        }
+
+        public void Close()
+        {
+            Odbc.Close();
+        }
+
+        private static string Quote(string value)
+        {
+            return value.IndexOfAny(new[] { ';', '{', '}' }) < 0 ? value : "{" + value.Replace("}", "}}") + "}";
+        }
+    }
+
+    public class BdpCommand
+    {
+        private readonly OdbcCommand cmd;
+
+        public BdpCommand(string commandText, BdpConnection connection)
+        {
+            cmd = new OdbcCommand(commandText, connection.Odbc);
+        }
+
+        public BdpDataReader ExecuteReader()
+        {
+            try
+            {
+                return new BdpDataReader(cmd.ExecuteReader());
+            }
+            catch (OdbcException e)
+            {
+                throw BdpException.From(e);
+            }
+        }
+
+        public object ExecuteScalar()
+        {
+            try
+            {
+                return cmd.ExecuteScalar();
+            }
+            catch (OdbcException e)
+            {
+                throw BdpException.From(e);
+            }
+        }
+    }
+
+    public class BdpDataReader
+    {
+        private readonly OdbcDataReader rdr;
+
+        internal BdpDataReader(OdbcDataReader reader)
+        {
+            rdr = reader;
+        }
+
+        public int FieldCount
+        {
+            get { return rdr.FieldCount; }
+        }
+
+        public bool Read()
+        {
+            try
+            {
+                return rdr.Read();
+            }
+            catch (OdbcException e)
+            {
+                throw BdpException.From(e);
+            }
+        }
+
+        public string GetName(int i)
+        {
+            return rdr.GetName(i);
+        }
+
+        public bool IsDBNull(int i)
+        {
+            return rdr.IsDBNull(i);
+        }
+
+        public object GetValue(int i)
+        {
+            try
+            {
+                return rdr.GetValue(i);
+            }
+            catch (OdbcException e)
+            {
+                throw BdpException.From(e);
+            }
+        }
+
+        public void Close()
+        {
+            rdr.Close();
+        }
+    }
+
+    public class BdpDataAdapter
+    {
+        private readonly OdbcDataAdapter adapter;
+
+        public BdpDataAdapter(string selectCommandText, BdpConnection connection)
+        {
+            adapter = new OdbcDataAdapter(selectCommandText, connection.Odbc);
+        }
+
+        public int Fill(DataTable dataTable)
+        {
+            try
+            {
+                return adapter.Fill(dataTable);
+            }
+            catch (OdbcException e)
+            {
+                throw BdpException.From(e);
+            }
+        }
+    }
+}

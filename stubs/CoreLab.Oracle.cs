@@ -1,0 +1,220 @@
+// Stand-in for CoreLab.Oracle (the dotConnect ADO.NET provider for Oracle), written from its callers in
+// 001_IxroFen (Oracle.cs; CorrAuditFileSnelStart.cs only imports the namespace). It hands every call on to
+// System.Data.Odbc; the SQL is passed on as the caller wrote it.
+//
+// Connection mapping (Oracle.cs builds the connection either way):
+//   method "1" sets Server, Sid, UserId, Password, Port (Direct = true): the Sid names the ODBC data
+//     source (DSN), or the Server when no Sid is given; Server and Port are otherwise left to the DSN.
+//   method "2" sets ConnectionString "Server=..;Sid=..;User Id=..;Password=..;Port=..;Direct=.." (keys in
+//     any case, "UserId" also read): its keys are read into those properties and mapped the same way.
+//   Open() connects "DSN=<Sid or Server>;UID=<UserId>;PWD=<Password>".
+// ODBC errors surface as OracleException, which the callers catch.
+using System;
+using System.Data;
+using System.Data.Common;
+using System.Data.Odbc;
+
+namespace CoreLab.Oracle
+{
+    public class OracleException : DbException
+    {
+        public OracleException(string message, Exception inner) : base(message, inner) { }
+
+        internal static OracleException From(OdbcException e)
+        {
+            return new OracleException(e.Message, e);
+        }
+    }
+
+    public class OracleConnection
+    {
+        internal readonly OdbcConnection Odbc = new OdbcConnection();
+        private string connectionString = "";
+
+        public bool Direct { get; set; }
+        public string Server { get; set; }
+        public string Sid { get; set; }
+        public string UserId { get; set; }
+        public string Password { get; set; }
+        public int Port { get; set; }
+
+        public string ConnectionString
+        {
+            get { return connectionString; }
+            set
+            {
+                connectionString = value ?? "";
+                foreach (string part in connectionString.Split(';'))
+                {
+                    int eq = part.IndexOf('=');
+                    if (eq < 0)
+                    {
+                        continue;
+                    }
+                    string val = part.Substring(eq + 1).Trim();
+                    switch (part.Substring(0, eq).Trim().ToLowerInvariant())
+                    {
+                        case "server": Server = val; break;
+                        case "sid": Sid = val; break;
+                        case "user id":
+                        case "userid": UserId = val; break;
+                        case "password": Password = val; break;
+                        case "port": Port = int.Parse(val); break;
+                        case "direct": Direct = bool.Parse(val); break;
+                    }
+                }
+            }
+        }
+
+        public ConnectionState State
+        {
+            get { return Odbc.State; }
+        }
+
+        public void Open()
+        {
+            string dsn = string.IsNullOrEmpty(Sid) ? Server : Sid;
+            Odbc.ConnectionString = "DSN=" + Quote(dsn) + ";UID=" + Quote(UserId) + ";PWD=" + Quote(Password);
+            try
+            {
+                Odbc.Open();
+            }
+            catch (OdbcException e)
+            {
+                throw OracleException.From(e);
+            }
+        }
+
+        private static string Quote(string value)
+        {
+            value = value ?? "";
+            return value.IndexOfAny(new[] { ';', '{', '}' }) < 0 && value.Trim() == value ? value : "{" + value.Replace("}", "}}") + "}";
+        }
+    }
+
+    public class OracleCommand
+    {
+        private readonly OdbcCommand cmd;
+
+        public OracleCommand(string commandText, OracleConnection connection)
+        {
+            cmd = new OdbcCommand(commandText, connection.Odbc);
+        }
+
+        public int CommandTimeout
+        {
+            get { return cmd.CommandTimeout; }
+            set { cmd.CommandTimeout = value; }
+        }
+
+        public OracleDataReader ExecuteReader()
+        {
+            try
+            {
+                return new OracleDataReader(cmd.ExecuteReader());
+            }
+            catch (OdbcException e)
+            {
+                throw OracleException.From(e);
+            }
+        }
+
+        public object ExecuteScalar()
+        {
+            try
+            {
+                return cmd.ExecuteScalar();
+            }
+            catch (OdbcException e)
+            {
+                throw OracleException.From(e);
+            }
+        }
+    }
+
+    public class OracleDataReader
+    {
+        private readonly OdbcDataReader rdr;
+
+        internal OracleDataReader(OdbcDataReader reader)
+        {
+            rdr = reader;
+        }
+
+        public bool HasRows
+        {
+            get { return rdr.HasRows; }
+        }
+
+        public int FieldCount
+        {
+            get { return rdr.FieldCount; }
+        }
+
+        public bool Read()
+        {
+            try
+            {
+                return rdr.Read();
+            }
+            catch (OdbcException e)
+            {
+                throw OracleException.From(e);
+            }
+        }
+
+        public string GetName(int i)
+        {
+            return rdr.GetName(i);
+        }
+
+        public bool IsDBNull(int i)
+        {
+            return rdr.IsDBNull(i);
+        }
+
+        public object GetValue(int i)
+        {
+            try
+            {
+                return rdr.GetValue(i);
+            }
+            catch (OdbcException e)
+            {
+                throw OracleException.From(e);
+            }
+        }
+
+        public void Close()
+        {
+            rdr.Close();
+        }
+    }
+
+    public class OracleDataAdapter : IDisposable
+    {
+        private readonly OdbcDataAdapter adapter;
+
+        public OracleDataAdapter(string selectCommandText, OracleConnection connection)
+        {
+            adapter = new OdbcDataAdapter(selectCommandText, connection.Odbc);
+        }
+
+        public int Fill(DataTable dataTable)
+        {
+            try
+            {
+                return adapter.Fill(dataTable);
+            }
+            catch (OdbcException e)
+            {
+                throw OracleException.From(e);
+            }
+        }
+
+        public void Dispose()
+        {
+            adapter.Dispose();
+        }
+    }
+}

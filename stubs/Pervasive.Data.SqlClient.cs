@@ -1,0 +1,182 @@
+// Stand-in for Pervasive.Data.SqlClient (the Pervasive PSQL ADO.NET provider), written from its caller in
+// 001_IxroFen (Abacus.cs). It hands every call on to System.Data.Odbc; the SQL is passed on as written.
+//
+// Connection mapping: Abacus.cs builds "ServerName=<server>;ServerDSN=<dsn>;UID=<user>;PWD=<password>;"
+// (keys may be surrounded by blanks and line breaks). ServerDSN names the ODBC data source, UID and PWD
+// are passed on; ServerName is left to the DSN, which says where the server is:
+//   "DSN=<ServerDSN>;UID=<UID>;PWD=<PWD>".
+// ODBC errors surface as PsqlException, which the caller catches.
+using System;
+using System.Data;
+using System.Data.Common;
+using System.Data.Odbc;
+
+namespace Pervasive.Data.SqlClient
+{
+    public class PsqlException : DbException
+    {
+        public PsqlException(string message, Exception inner) : base(message, inner) { }
+
+        internal static PsqlException From(OdbcException e)
+        {
+            return new PsqlException(e.Message, e);
+        }
+    }
+
+    public class PsqlConnection
+    {
+        internal readonly OdbcConnection Odbc = new OdbcConnection();
+
+        public PsqlConnection(string connectionString)
+        {
+            string dsn = "", uid = "", pwd = "";
+            foreach (string part in connectionString.Split(';'))
+            {
+                int eq = part.IndexOf('=');
+                if (eq < 0)
+                {
+                    continue;
+                }
+                string val = part.Substring(eq + 1).Trim();
+                switch (part.Substring(0, eq).Trim().ToUpperInvariant())
+                {
+                    case "SERVERDSN": dsn = val; break;
+                    case "UID": uid = val; break;
+                    case "PWD": pwd = val; break;
+                }
+            }
+            Odbc.ConnectionString = "DSN=" + Quote(dsn) + ";UID=" + Quote(uid) + ";PWD=" + Quote(pwd);
+        }
+
+        public ConnectionState State
+        {
+            get { return Odbc.State; }
+        }
+
+        public void Open()
+        {
+            try
+            {
+                Odbc.Open();
+            }
+            catch (OdbcException e)
+            {
+                throw PsqlException.From(e);
+            }
+        }
+
+        private static string Quote(string value)
+        {
+            return value.IndexOfAny(new[] { ';', '{', '}' }) < 0 ? value : "{" + value.Replace("}", "}}") + "}";
+        }
+    }
+
+    public class PsqlCommand
+    {
+        private readonly OdbcCommand cmd;
+
+        public PsqlCommand(string commandText, PsqlConnection connection)
+        {
+            cmd = new OdbcCommand(commandText, connection.Odbc);
+        }
+
+        public int CommandTimeout
+        {
+            get { return cmd.CommandTimeout; }
+            set { cmd.CommandTimeout = value; }
+        }
+
+        public PsqlDataReader ExecuteReader()
+        {
+            try
+            {
+                return new PsqlDataReader(cmd.ExecuteReader());
+            }
+            catch (OdbcException e)
+            {
+                throw PsqlException.From(e);
+            }
+        }
+    }
+
+    public class PsqlDataReader
+    {
+        private readonly OdbcDataReader rdr;
+
+        internal PsqlDataReader(OdbcDataReader reader)
+        {
+            rdr = reader;
+        }
+
+        public bool HasRows
+        {
+            get { return rdr.HasRows; }
+        }
+
+        public int FieldCount
+        {
+            get { return rdr.FieldCount; }
+        }
+
+        public bool Read()
+        {
+            try
+            {
+                return rdr.Read();
+            }
+            catch (OdbcException e)
+            {
+                throw PsqlException.From(e);
+            }
+        }
+
+        public string GetName(int i)
+        {
+            return rdr.GetName(i);
+        }
+
+        public bool IsDBNull(int i)
+        {
+            return rdr.IsDBNull(i);
+        }
+
+        public object GetValue(int i)
+        {
+            try
+            {
+                return rdr.GetValue(i);
+            }
+            catch (OdbcException e)
+            {
+                throw PsqlException.From(e);
+            }
+        }
+
+        public void Close()
+        {
+            rdr.Close();
+        }
+    }
+
+    public class PsqlDataAdapter
+    {
+        private readonly OdbcDataAdapter adapter;
+
+        public PsqlDataAdapter(string selectCommandText, PsqlConnection connection)
+        {
+            adapter = new OdbcDataAdapter(selectCommandText, connection.Odbc);
+        }
+
+        public int Fill(DataTable dataTable)
+        {
+            try
+            {
+                return adapter.Fill(dataTable);
+            }
+            catch (OdbcException e)
+            {
+                throw PsqlException.From(e);
+            }
+        }
+    }
+}
