@@ -4,8 +4,13 @@ set -eo pipefail
 cd "$(dirname "$0")/.."
 dotnet build IxroFen.slnx -c Release -nologo -v q
 packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
-runner="$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
+# The runner sits beside the tests, so that Application.StartupPath is the folder that holds
+# the program's data files (Connector.xml, Translations-connector.xml, settings.xml).
+cp "$packages"/xunit.runner.console/2.9.3/tools/net48/* tests/bin/Release/net48/
+runner=tests/bin/Release/net48/xunit.console.exe
 export MONO_IOMAP=all
+# A fresh home: the program keeps its settings, log and work files under the user's folders.
+export HOME=$(mktemp -d) && unset XDG_CONFIG_HOME XDG_DATA_HOME
 xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" tests/bin/Release/net48/Tests.dll -noshadow -parallel none "$@" 2>&1 | tee /tmp/xunit-output.txt
 summary=$(grep -E "Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+" /tmp/xunit-output.txt | tail -1)
 total=$(echo "$summary" | sed -E 's/.*Total: ([0-9]+).*/\1/')
