@@ -27,12 +27,12 @@ namespace IxroFen
 
 		private const string AGRESSO32="agresso32.ini";
 
-		private SqlConnection conSQL;
+		protected SqlConnection conSQL;
 		private SqlDataReader rdr=null;
 		private DataTable dtTable=null;
 		private Plug.Tables CurrentTable;
 		private string CurrentSQL;
-		private smGrid smProgress;
+		protected smGrid smProgress;
 
 		private string previous_Code="";
 		private string previous_Type="";
@@ -64,6 +64,13 @@ namespace IxroFen
 					Global.ABWfolder=folder;
 				}
 			}
+		}
+
+		/// <summary>
+		/// For ABW55, which logs on through its own dialog and needs no agresso32.ini.
+		/// </summary>
+		protected ABW()
+		{
 		}
 
 		/// <summary>

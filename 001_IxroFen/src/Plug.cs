@@ -1247,6 +1247,9 @@ namespace IxroFen
 						case Plugs.Plug12Navision370SQL:
 							return nav370SQL.InitTable(Table, dr["Query"].ToString(), CountRows);
 
+						case Plugs.Plug13Navision370:
+							return nav370.InitTable(Table, dr["Query"].ToString(), CountRows);
+
 						case Plugs.Plug14AFAS2003SQL:
 							return afas2003SQL.InitTable(Table, dr["Query"].ToString(), CountRows);
 
@@ -1373,6 +1376,9 @@ namespace IxroFen
 
 				case Plugs.Plug12Navision370SQL:
 					return nav370SQL.GetNextRow();
+
+				case Plugs.Plug13Navision370:
+					return nav370.GetNextRow();
 
 				case Plugs.Plug14AFAS2003SQL:
 					return afas2003SQL.GetNextRow();

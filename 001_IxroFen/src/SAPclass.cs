@@ -6,7 +6,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using SAP.Connector;
-using Plug;
+using static IxroFen.Plug;
 
 namespace IxroFen
 {
@@ -99,8 +99,8 @@ namespace IxroFen
         bool DownloadSub = false;
 
         /// <summary>
-        /// Opened lazily on first write; closed and encrypted in StreamWriterClose at the end of
-        /// the mutation pass.
+        /// swLM is opened by InitTable, swCM and swSM lazily on first write; all are closed and
+        /// encrypted in StreamWriterClose at the end of the mutation pass.
         /// </summary>
         StreamWriter swLM;
         StreamWriter swCM;
@@ -545,6 +545,66 @@ namespace IxroFen
         #endregion
 
         #region GetRows
+
+        /// <summary>
+        /// Readies Table for GetNextRow and returns false for a table GetData does not read. For
+        /// ledger mutations it opens swLM as &lt;FileNameCSV&gt;.csv in the temp folder, named from
+        /// the progress grid's current row (the table being exported), with the dtBaseLM header.
+        /// </summary>
+        public bool InitTable(Tables Table)
+        {
+            switch (Table)
+            {
+                case Tables.Ledger:
+                case Tables.Journal:
+                case Tables.Customer:
+                case Tables.Supplier:
+                case Tables.LedgerMutation:
+                case Tables.CostCenter:
+                case Tables.CostType:
+                case Tables.VATcode:
+                case Tables.User:
+                case Tables.UserGroup:
+                case Tables.UserGroupUser:
+                    break;
+                default:
+                    return false;
+            }
+            CurrentTable = Table;
+            EOF = false;
+            dtData = null;
+            CurrentRow = 0;
+            CurrentDate = DateTime.MinValue;
+            ProgressInterval = 1;
+            GrossTotalLineItems = 0;
+            NettTotalLineItems = 0;
+            tsDuration = TimeSpan.Zero;
+
+            if (Table == Tables.LedgerMutation)
+            {
+                string FileName;
+                try
+                {
+                    FileName = Global.ApplicationDataFolderTemp + "\\" + smProgress.GetValue("FileNameCSV").ToString() + ".csv";
+                }
+                catch
+                {
+                    return false;
+                }
+                swLM = new StreamWriter(File.Create(FileName), System.Text.Encoding.Default);
+                string sHeader = "";
+                foreach (DataColumn dc in dtBaseLM.Columns)
+                {
+                    if (sHeader != "")
+                    {
+                        sHeader += ";";
+                    }
+                    sHeader += "\"" + dc.ColumnName + "\"";
+                }
+                swLM.WriteLine(sHeader);
+            }
+            return true;
+        }
 
         /// <summary>
         /// Returns one row per call wrapped in an array, or null when no more data will come. At

@@ -1,4 +1,4 @@
-using Plug;
+using static IxroFen.Plug;
 using System;
 using System.Data;
 using System.Data.SqlClient;

@@ -3,7 +3,7 @@ using System.Data;
 using System.Data.OleDb;
 using System.IO;
 using System.Windows.Forms;
-using Plug;
+using static IxroFen.Plug;
 
 namespace IxroFen
 {

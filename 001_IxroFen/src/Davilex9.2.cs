@@ -1,0 +1,18 @@
+using System;
+
+namespace IxroFen
+{
+	public partial class Davilex9
+	{
+		/// <summary>
+		/// As in SnelstartV6: DateFrom is the first day of FinancialPeriodFrom in FinancialYearFrom,
+		/// DateTill the last day of FinancialPeriodTill in FinancialYearTill. This class never sets
+		/// FinancialYear, so its default start month, January, makes the periods calendar months.
+		/// </summary>
+		private void ConvertPeriodsToDates()
+		{
+			DateFrom = SnelstartV6.PeriodStart(FinancialYear, FinancialYearFrom, FinancialPeriodFrom);
+			DateTill = SnelstartV6.PeriodStart(FinancialYear, FinancialYearTill, FinancialPeriodTill).AddMonths(1).AddDays(-1);
+		}
+	}
+}
