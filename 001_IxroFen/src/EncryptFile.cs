@@ -30,9 +30,9 @@ namespace IxroFen
 			{
 				encODE.Password = Password;
 			}
-			encODE.CryptMode = CryptMode.Xor32;
-			encODE.CompressMode = CompressMode.None;
-			encODE.Action = Zenrevex.InaCryptCompress.Action.EncryptOnly;
+			encODE.CryptMode = CryptMode.cryptBlowfish;
+			encODE.CompressMode = CompressMode.compressNone;
+			encODE.Action = Zenrevex.InaCryptCompress.Action.crypt;
 			
 			try
 			{

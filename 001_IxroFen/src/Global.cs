@@ -178,6 +178,7 @@ namespace IxroFen
 		try { dsSettings.Tables[0].Columns.Add("SAPDocumentRangePrecision"); } catch {}
 			try { dsSettings.Tables[0].Columns.Add("SAPDimension1"); } catch {}
 			try { dsSettings.Tables[0].Columns.Add("SAPDimension2"); } catch {}
+			try { dsSettings.Tables[0].Columns.Add("SAPDefaultDimensions"); } catch {}
 			try { dsSettings.Tables[0].Columns.Add("SAPExcludeUMSKZ"); } catch {}
 			try { dsSettings.Tables[0].Columns.Add("SAPExcludeDefaultUMSKZ"); } catch {}
 			try { dsSettings.Tables[0].Columns.Add("SAPExcludeBSTAT"); } catch {}
@@ -586,9 +587,9 @@ namespace IxroFen
 				{
 					InaCryptCompress ic = new InaCryptCompress();
 					ic.Password = "<settings-encryption-password>";
-					ic.CryptMode = Zenrevex.InaCryptCompress.CryptMode.cmDefault;
-					ic.CompressMode = Zenrevex.InaCryptCompress.CompressMode.cmDefault;
-					ic.Action = Zenrevex.InaCryptCompress.Action.cmDecompress;
+					ic.CryptMode = Zenrevex.InaCryptCompress.CryptMode.cryptBlowfish;
+					ic.CompressMode = Zenrevex.InaCryptCompress.CompressMode.compressDefault;
+					ic.Action = Zenrevex.InaCryptCompress.Action.compressPwd;
 
 					// If decoding fails, for example on a plain-text value written by hand into
 					// the XML, the stored text is returned unchanged.
@@ -612,9 +613,9 @@ namespace IxroFen
 					// longer be decoded.
 					InaCryptCompress ic = new InaCryptCompress();
 					ic.Password = "<settings-encryption-password>";
-					ic.CryptMode = Zenrevex.InaCryptCompress.CryptMode.cmDefault;
-					ic.CompressMode = Zenrevex.InaCryptCompress.CompressMode.cmDefault;
-					ic.Action = Zenrevex.InaCryptCompress.Action.cmDecompress;
+					ic.CryptMode = Zenrevex.InaCryptCompress.CryptMode.cryptBlowfish;
+					ic.CompressMode = Zenrevex.InaCryptCompress.CompressMode.compressDefault;
+					ic.Action = Zenrevex.InaCryptCompress.Action.compressPwd;
 
 					drSettings["ExactGlobe2000DBPwd"] = ic.Encode(value);
 					ic = null;
@@ -1407,6 +1408,21 @@ namespace IxroFen
 			set
 			{
 				drSettings["SAPDimension2"] = value.ToString();
+			}
+		}
+		static public bool SAPDefaultDimensions
+		{
+			get
+			{
+				if (drSettings["SAPDefaultDimensions"] == null || drSettings["SAPDefaultDimensions"] == DBNull.Value || drSettings["SAPDefaultDimensions"].ToString() == "")
+				{
+					drSettings["SAPDefaultDimensions"] = false;
+				}
+				return Convert.ToBoolean(drSettings["SAPDefaultDimensions"]);
+			}
+			set
+			{
+				drSettings["SAPDefaultDimensions"] = value;
 			}
 		}
 
@@ -2307,7 +2323,7 @@ namespace IxroFen
 				}
 			}
 
-			catch (Exception ex)
+			catch (System.Exception ex)
 			{
 				LogFileWrite("  - Fout bij doorlopen van de folders in folder " + MainFolder + ":" + ex.Message);
 			}
@@ -2422,7 +2438,7 @@ namespace IxroFen
 				srLog = File.AppendText(logFile);
 				return true;
 			}
-			catch (Exception)
+			catch (System.Exception)
 			{
 				return false;
 			}
@@ -2457,7 +2473,7 @@ namespace IxroFen
 		/// Translates first, then fills {0}-style placeholders. A translated text must keep the
 		/// placeholders of its key, or String.Format throws.
 		/// </summary>
-		static public string TL(string Text, string[] Parameters)
+		static public string TL(string Text, params string[] Parameters)
 		{
 			Text = TL(Text);
 			if (Parameters != null)
@@ -2563,7 +2579,7 @@ namespace IxroFen
 					string t = RemoveXMLtokens(dr[Language].ToString().Trim());
 					htTranslate.Add(key, t);
 				}
-				catch (Exception ex)
+				catch (System.Exception ex)
 				{
 					Global.MsgBox("Er is een fout opgetreden bij het inlezen van de AccountAnalyser vertalingen:\r\n{0}", 
 						new string[] {ex.Message});
@@ -2690,7 +2706,7 @@ namespace IxroFen
 		{
 			return MsgBox(msg, null, buttons, icon, defaultbutton);
 		}
-		static public DialogResult MsgBox(string msg, string[] parms)
+		static public DialogResult MsgBox(string msg, params string[] parms)
 		{
 			return MsgBox(msg, parms, MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1);
 		}
@@ -2706,7 +2722,7 @@ namespace IxroFen
 		{
 			return MsgBoxYesNo(msg, null, defaultbutton);
 		}
-		static public DialogResult MsgBoxYesNo(string msg, string[] parms)
+		static public DialogResult MsgBoxYesNo(string msg, params string[] parms)
 		{
 			return MsgBoxYesNo(msg, parms, MessageBoxDefaultButton.Button1);
 		}

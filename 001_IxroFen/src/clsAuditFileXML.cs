@@ -43,6 +43,8 @@ namespace IxroFen
 		public AuditFileXMLParser.enmSoftwareType Software = AuditFileXMLParser.enmSoftwareType.NotSet;
 		public string ProductID = "";
 		public string ProductVersion = "";
+		// The parser leaves Software at NotSet for a product it does not know.
+		public static class SoftWareType { public const AuditFileXMLParser.enmSoftwareType UNKNOWN = AuditFileXMLParser.enmSoftwareType.NotSet; }
 
 		public HeaderInfo()
 		{

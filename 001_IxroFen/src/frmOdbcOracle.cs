@@ -10,7 +10,7 @@ namespace IxroFen
 /// Dialog that edits how the Oracle ODBC connection is made. ConnectMethod holds "1" (DSN), "2"
 /// (driver, database, user and password) or "3" (full connection string).
 /// </summary>
-public class frmOdbcOracle : SA_Invoke.frmForm
+public class frmOdbcOracle : frmForm
 	{
     private System.Windows.Forms.Panel pnlTop;
     private System.Windows.Forms.GroupBox groupBox1;
