@@ -37,7 +37,7 @@ namespace IxroFen
 
 		#region Variabelen
 
-		enum enmWizardSteps
+		internal enum enmWizardSteps
 		{
 			StepWelcome		= 1,
 		    StepAdmin		= 2,

@@ -3,7 +3,8 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-namespace IxroFen;
+namespace IxroFen
+{
 
 public partial class frmConnector : Form
 {
@@ -1140,4 +1141,5 @@ public partial class frmConnector : Form
 		panel4.ResumeLayout(false);
 		ResumeLayout(false);
 	}
+}
 }

@@ -1,0 +1,245 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using IxroFen;
+using Zenrevex.InaCryptCompress;
+using Xunit;
+
+public class WizardTests
+{
+    const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
+    static readonly string Temp = Path.Combine(Path.GetTempPath(), "wizard-" + Guid.NewGuid().ToString("N"));
+
+    static WizardTests()
+    {
+        Directory.CreateDirectory(Temp);
+    }
+
+    // Closes the message boxes the wizard shows and keeps their texts.
+    sealed class MessageBoxes : IDisposable
+    {
+        public readonly List<string> Shown = new List<string>();
+        readonly Timer timer = new Timer { Interval = 100 };
+
+        public MessageBoxes()
+        {
+            timer.Tick += delegate
+            {
+                for (int i = Application.OpenForms.Count - 1; i >= 0; i--)
+                {
+                    Form f = Application.OpenForms[i];
+                    FieldInfo text = f.GetType().GetField("msgbox_text", Private);
+                    if (text == null) continue;
+                    Shown.Add((string)text.GetValue(f));
+                    f.Close();
+                }
+            };
+            timer.Start();
+        }
+
+        public void Dispose() { timer.Dispose(); }
+    }
+
+    static T Field<T>(frmConnector f, string name)
+    {
+        return (T)typeof(frmConnector).GetField(name, Private).GetValue(f);
+    }
+
+    static frmConnector Start(params string[] args)
+    {
+        frmConnector f = new frmConnector(args);
+        f.Show();
+        Application.DoEvents();
+        return f;
+    }
+
+    [Fact]
+    public void TheWizardStartsOnWelcomeWithTheShippedFiles()
+    {
+        using (MessageBoxes boxes = new MessageBoxes())
+        using (frmConnector f = Start("language=NL"))
+        {
+            TabControl pages = Field<TabControl>(f, "tabControl1");
+            Assert.Single(pages.TabPages);
+            Assert.Equal("1", pages.SelectedTab.Tag);
+            Assert.Single(Field<Plug>(f, "Plug").dtPlugs.Select("Key = '7'"));
+            ComboBox languages = Field<ComboBox>(f, "cmbLanguage");
+            List<string> codes = languages.Items.Cast<DataRowView>().Select(r => r["LanguageCode"].ToString()).ToList();
+            Assert.Equal("", codes[0]);
+            Assert.Contains("NL", codes);
+            Assert.Contains("EN", codes);
+            Assert.False(languages.Enabled);
+            Assert.Empty(boxes.Shown);
+            f.Close();
+        }
+    }
+
+    const string Xaf2 = @"<?xml version=""1.0"" encoding=""UTF-8""?>
+<auditfile>
+  <header><auditfileVersion>CLAIR2.00.00</auditfileVersion><companyID>1</companyID><companyName>Test BV</companyName>
+    <fiscalYear>2006</fiscalYear><startDate>2006-01-01</startDate><endDate>2006-12-31</endDate>
+    <dateCreated>2007-01-31</dateCreated><productID>Multivers</productID><productVersion>7.0</productVersion></header>
+  <generalLedger>
+    <ledgerAccount><accountID>1000</accountID><accountDesc>Kas</accountDesc><accountType>B</accountType></ledgerAccount>
+    <ledgerAccount><accountID>8000</accountID><accountDesc>Omzet</accountDesc><accountType>W</accountType></ledgerAccount>
+  </generalLedger>
+  <customersSuppliers>
+    <customerSupplier><custSupID>D100</custSupID><type>D</type><companyName>Klant BV</companyName></customerSupplier>
+    <customerSupplier><custSupID>C200</custSupID><type>C</type><companyName>Leverancier BV</companyName></customerSupplier>
+  </customersSuppliers>
+  <transactions><journal><journalID>V</journalID><description>Verkoop</description><type>V</type>
+    <transaction><transactionID>1</transactionID><description>Factuur 1</description><period>3</period><transactionDate>2006-03-15</transactionDate>
+      <line><recordID>1</recordID><accountID>1000</accountID><custSupID>D100</custSupID><description>Kas</description>
+        <debitAmount>121.50</debitAmount><creditAmount>0</creditAmount></line>
+      <line><recordID>2</recordID><accountID>8000</accountID><description>Omzet</description>
+        <debitAmount>0</debitAmount><creditAmount>121.50</creditAmount></line>
+    </transaction></journal></transactions>
+</auditfile>";
+
+    // The entries of a zip by name. System.IO.Compression is loaded by name, as the tests do not
+    // reference it.
+    static Dictionary<string, byte[]> Unzip(string path)
+    {
+        Type archive = Type.GetType("System.IO.Compression.ZipArchive, System.IO.Compression, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089", true);
+        Dictionary<string, byte[]> entries = new Dictionary<string, byte[]>();
+        using (FileStream file = File.OpenRead(path))
+        using (IDisposable zip = (IDisposable)Activator.CreateInstance(archive, file))
+        {
+            foreach (object entry in (System.Collections.IEnumerable)archive.GetProperty("Entries").GetValue(zip))
+            {
+                using (Stream s = (Stream)entry.GetType().GetMethod("Open").Invoke(entry, null))
+                using (MemoryStream m = new MemoryStream())
+                {
+                    s.CopyTo(m);
+                    entries[(string)entry.GetType().GetProperty("Name").GetValue(entry)] = m.ToArray();
+                }
+            }
+        }
+        return entries;
+    }
+
+    static string Decode(byte[] aac, string password)
+    {
+        string file = Path.Combine(Temp, "table.aac");
+        File.WriteAllBytes(file, aac);
+        new InaCryptCompress { Password = password, CryptMode = CryptMode.cryptBlowfish,
+            CompressMode = CompressMode.compressNone, Action = Zenrevex.InaCryptCompress.Action.crypt }.DecodeFile(file, file + ".csv");
+        return File.ReadAllText(file + ".csv");
+    }
+
+    // Plug 7 through the wizard's own steps: the audit file, the check page with a password, and
+    // the export to a zip holding one .aac per table with rows, and AdmInfo.xml.
+    [Fact]
+    public void AnAuditFileBecomesAZipOfEncryptedTables()
+    {
+        string xaf = Path.Combine(Temp, "audit.xaf");
+        File.WriteAllText(xaf, Xaf2);
+        string export = Path.Combine(Temp, "export");
+        Directory.CreateDirectory(export);
+        Global.WorkfileFolder = Temp;
+        using (MessageBoxes boxes = new MessageBoxes())
+        using (frmConnector f = Start())
+        {
+            Plug plug = Field<Plug>(f, "Plug");
+            Assert.True(f.SelectPlug((int)plug.dtPlugs.Select("Key = '7'")[0]["Id"]));
+            Global.Exportfolder = export;
+            Field<Button>(f, "cmdNext").PerformClick();
+            Assert.True(f.SetAuditFile(xaf));
+            Assert.Equal("Test BV", Field<TextBox>(f, "txtAuditFileCompany").Text);
+            Field<Button>(f, "cmdNext").PerformClick();
+            Field<CheckBox>(f, "chkPassword").Checked = true;
+            Field<TextBox>(f, "txtPassword1").Text = "geheim";
+            Field<TextBox>(f, "txtPassword2").Text = "geheim";
+            Field<Button>(f, "cmdNext").PerformClick();
+
+            string[] withRows = { "1", "2", "3", "4", "7" };
+            List<string> expected = plug.dtTables.Rows.Cast<DataRow>().Where(r => withRows.Contains(r["Key"].ToString()))
+                .Select(r => r["FileNameCSV"] + ".aac").Concat(new[] { "AdmInfo.xml" }).OrderBy(n => n).ToList();
+            Dictionary<string, byte[]> zip = Unzip(Directory.GetFiles(export, "Test BV(*).czq").Single());
+            Assert.Equal(expected, zip.Keys.OrderBy(n => n).ToList());
+            string ledger = Decode(zip[plug.dtTables.Select("Key = '1'")[0]["FileNameCSV"] + ".aac"], "geheim");
+            Assert.Contains("\"1000\";\"Kas\"", ledger);
+            Assert.Contains("\"8000\";\"Omzet\"", ledger);
+            string customers = Decode(zip[plug.dtTables.Select("Key = '3'")[0]["FileNameCSV"] + ".aac"], "geheim");
+            Assert.Contains("\"D100\";\"Klant BV\"", customers);
+            f.Close();
+        }
+    }
+
+    static string Walk(Plug.Plugs plug)
+    {
+        frmConnector.enmWizardSteps step = frmConnector.enmWizardSteps.StepWelcome;
+        string steps = ((int)step).ToString();
+        while (step != frmConnector.enmWizardSteps.StepProgress)
+        {
+            step = frmConnector.NextStep(plug, step);
+            steps += " " + (int)step;
+        }
+        return steps + " back " + (int)frmConnector.PreviousStep(plug, frmConnector.enmWizardSteps.StepCheck);
+    }
+
+    [Fact]
+    public void EachPlugGoesThroughItsOwnStep()
+    {
+        Assert.Equal("1 3 6 7 back 3", Walk(Plug.Plugs.Plug7AuditFileXML));
+        Assert.Equal("1 3 6 7 back 3", Walk(Plug.Plugs.Plug10AuditFileASCII));
+        Assert.Equal("1 3 6 7 back 3", Walk(Plug.Plugs.Plug35AuditFileXML));
+        Assert.Equal("1 3 6 7 back 3", Walk(Plug.Plugs.Plug37AuditFileXML30));
+        Assert.Equal("1 4 6 7 back 4", Walk(Plug.Plugs.Plug2King));
+        Assert.Equal("1 2 6 7 back 2", Walk(Plug.Plugs.Plug1MultiversForWindows));
+    }
+
+    [Fact]
+    public void TheExportNeedsARepeatedPasswordAndAnExistingFolder()
+    {
+        using (MessageBoxes boxes = new MessageBoxes())
+        using (frmConnector f = Start())
+        {
+            Global.Exportfolder = Path.Combine(Temp, "not-there");
+            Assert.NotEqual("", f.CheckExportSettings());
+            Global.Exportfolder = Temp;
+            Assert.Equal("", f.CheckExportSettings());
+            Field<CheckBox>(f, "chkPassword").Checked = true;
+            Field<TextBox>(f, "txtPassword1").Text = "geheim";
+            Field<TextBox>(f, "txtPassword2").Text = "geheym";
+            Assert.NotEqual("", f.CheckExportSettings());
+            Field<TextBox>(f, "txtPassword2").Text = "geheim";
+            Assert.Equal("", f.CheckExportSettings());
+            f.Close();
+        }
+    }
+
+    [Fact]
+    public void CancelStopsARunningExportAndOtherwiseCloses()
+    {
+        using (MessageBoxes boxes = new MessageBoxes())
+        using (frmConnector f = Start())
+        {
+            typeof(frmConnector).GetField("ExportIsRunning", Private).SetValue(f, true);
+            Field<Button>(f, "cmdCancel").PerformClick();
+            Assert.True(Field<bool>(f, "ExportIsCanceled"));
+            Assert.True(f.Visible);
+            typeof(frmConnector).GetField("ExportIsRunning", Private).SetValue(f, false);
+            Field<Button>(f, "cmdCancel").PerformClick();
+            Assert.True(f.IsDisposed);
+        }
+    }
+
+    // King reads the journal file's name after the '*' of the mutation table's File.
+    [Fact]
+    public void KingTablesGetTheirFiles()
+    {
+        DataTable tables = new DataTable();
+        tables.Columns.Add("Key");
+        tables.Columns.Add("File");
+        foreach (string key in new[] { "1", "4", "7", "8", "10" })
+            tables.Rows.Add(key);
+        frmConnector.SetKingFiles(tables, "dagboek.csv", "grootboek.csv", "mutaties.csv", "btw.csv");
+        Assert.Equal(new[] { "grootboek.csv", "dagboek.csv", "mutaties.csv*dagboek.csv", "mutaties.csv", "btw.csv" },
+            tables.Rows.Cast<DataRow>().Select(r => r["File"].ToString()));
+    }
+}
