@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -100,22 +101,19 @@ public class WizardTests
     </transaction></journal></transactions>
 </auditfile>";
 
-    // The entries of a zip by name. System.IO.Compression is loaded by name, as the tests do not
-    // reference it.
+    // The entries of a zip by name.
     static Dictionary<string, byte[]> Unzip(string path)
     {
-        Type archive = Type.GetType("System.IO.Compression.ZipArchive, System.IO.Compression, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089", true);
         Dictionary<string, byte[]> entries = new Dictionary<string, byte[]>();
-        using (FileStream file = File.OpenRead(path))
-        using (IDisposable zip = (IDisposable)Activator.CreateInstance(archive, file))
+        using (ZipArchive zip = ZipFile.OpenRead(path))
         {
-            foreach (object entry in (System.Collections.IEnumerable)archive.GetProperty("Entries").GetValue(zip))
+            foreach (ZipArchiveEntry entry in zip.Entries)
             {
-                using (Stream s = (Stream)entry.GetType().GetMethod("Open").Invoke(entry, null))
+                using (Stream s = entry.Open())
                 using (MemoryStream m = new MemoryStream())
                 {
                     s.CopyTo(m);
-                    entries[(string)entry.GetType().GetProperty("Name").GetValue(entry)] = m.ToArray();
+                    entries[entry.Name] = m.ToArray();
                 }
             }
         }
