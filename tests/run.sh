@@ -11,6 +11,8 @@ runner=tests/bin/Release/net48/xunit.console.exe
 export MONO_IOMAP=all
 # A fresh home: the program keeps its settings, log and work files under the user's folders.
 export HOME=$(mktemp -d) && unset XDG_CONFIG_HOME XDG_DATA_HOME
+# Mono reads its registry path once: the tests write theirs there, never in the machine's.
+export MONO_REGISTRY_PATH="$HOME/registry"
 xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" tests/bin/Release/net48/Tests.dll -noshadow -parallel none "$@" 2>&1 | tee /tmp/xunit-output.txt
 summary=$(grep -E "Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+" /tmp/xunit-output.txt | tail -1)
 total=$(echo "$summary" | sed -E 's/.*Total: ([0-9]+).*/\1/')

@@ -93,7 +93,7 @@ namespace IxroFen
 				}
 
 				// open connection database
-				string sConnnection	= "DSN=" + Global.Omnivers8DSN + ";PWD=" + PassWord + ";";
+				string sConnnection	= "DSN=" + Global.Omnivers8DSN + ";UID=" + Global.OmniversLoginName + ";PWD=" + PassWord + ";";
 				try 
 				{
 						con = new OdbcConnection(sConnnection);

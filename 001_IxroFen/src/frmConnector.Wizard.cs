@@ -239,7 +239,11 @@ namespace IxroFen
 		{
 			if (this.Plug.dtAdmins == null || this.Plug.dtAdmins.Rows.Count == 0 || this.smgAdmin.Row < 0)
 				return false;
-			if (!this.Plug.LogOn(AdminValue("dbserver"), AdminValue("dbname"), AdminValue("FinancialYear"), AdminValue("SpareArea")))
+			// A connector whose administrations carry no year gets the year chosen in the combo.
+			string Year = AdminValue("FinancialYear");
+			if (Year == "" && this.cmbFinancialYear.SelectedItem != null)
+				Year = this.cmbFinancialYear.SelectedItem.ToString();
+			if (!this.Plug.LogOn(AdminValue("dbserver"), AdminValue("dbname"), Year, AdminValue("SpareArea")))
 				return false;
 			this.lblAdminNr.Text = this.Plug.dtAdmins.Columns.Contains("AdminNr") ? AdminValue("AdminNr") : AdminValue("dbname");
 			this.lblAdminName.Text = AdminValue("name");
