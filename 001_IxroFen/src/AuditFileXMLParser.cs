@@ -2160,7 +2160,7 @@ namespace IxroFen {
 
 
 						case 2 :
-							this.LedgerMutation.RecordID							= ReadElementValue(false);
+							this.LedgerMutation.DocumentID						= ReadElementValue(false);
 							break;
 
 						case 3 :
@@ -2172,7 +2172,7 @@ namespace IxroFen {
 							break;
 
 						case 5 :
-							this.LedgerMutation.DocumentID							= ReadElementValue(true);
+							this.LedgerMutation.RecordID								= ReadElementValue(true);
 							break;
 
 						case 6 :

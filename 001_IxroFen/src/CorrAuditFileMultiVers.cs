@@ -32,7 +32,7 @@ namespace IxroFen
 				if (TempType=="m") Journal.Type="4";
 				if (TempType=="s") Journal.Type="4";
 			}
-            base.CorrectJournal(Journal);		
+            else base.CorrectJournal(Journal);
         }
         public override void CorrectLedger(GeneralLedger GeneralLedger)
 		{

@@ -835,7 +835,7 @@ namespace IxroFen
             {
                 int i = 0;
                 i = int.Parse(dr["Percentage"].ToString());
-                dr["Percentage"] = i / 100;
+                dr["Percentage"] = i / 100m;
             }
             catch { }
             return dr;

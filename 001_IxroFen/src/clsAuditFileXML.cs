@@ -621,6 +621,7 @@ namespace IxroFen
 			this.CurrencyCode = "";
 			this.CurrencyDebitAmount = "";
 			this.CurrencyCreditAmount = "";
+			this.CustSupID = "";
 			this.CustomerCode = "";
 			this.SupplierCode = "";
 			this.SwDelete = false;
