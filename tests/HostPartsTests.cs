@@ -18,31 +18,6 @@ public class HostPartsTests
 {
     const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
 
-    // Closes the message boxes a connector shows and keeps their texts.
-    sealed class MessageBoxes : IDisposable
-    {
-        public readonly List<string> Shown = new List<string>();
-        readonly System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
-
-        public MessageBoxes()
-        {
-            timer.Tick += delegate
-            {
-                for (int i = Application.OpenForms.Count - 1; i >= 0; i--)
-                {
-                    Form f = Application.OpenForms[i];
-                    FieldInfo text = f.GetType().GetField("msgbox_text", Private);
-                    if (text == null) continue;
-                    Shown.Add((string)text.GetValue(f));
-                    f.Close();
-                }
-            };
-            timer.Start();
-        }
-
-        public void Dispose() { timer.Dispose(); }
-    }
-
     static string NewFolder(string name)
     {
         string dir = Path.Combine(Path.GetTempPath(), name + "-" + Guid.NewGuid().ToString("N"));
@@ -93,7 +68,7 @@ public class HostPartsTests
         try
         {
             Global.AFASDOSfolder = root;
-            using (MessageBoxes boxes = new MessageBoxes())
+            using (PlugTestEnv boxes = new PlugTestEnv())
             {
                 AFASDOS afas = new AFASDOS(new Label(), new smGrid());
                 DataRow a = Assert.Single(afas.GetAdministrations().Rows.Cast<DataRow>());
@@ -107,7 +82,7 @@ public class HostPartsTests
                 Assert.Equal(new object[] { "2", "Te vorderen BTW 6%", "6", DBNull.Value, "1510" }, afas.GetNextRow()[0].ItemArray);
                 Assert.Null(afas.GetNextRow());
                 // The failed connection is reported.
-                Assert.NotEmpty(boxes.Shown);
+                Assert.NotEmpty(boxes.Messages);
             }
         }
         finally

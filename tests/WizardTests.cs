@@ -20,31 +20,6 @@ public class WizardTests
         Directory.CreateDirectory(Temp);
     }
 
-    // Closes the message boxes the wizard shows and keeps their texts.
-    sealed class MessageBoxes : IDisposable
-    {
-        public readonly List<string> Shown = new List<string>();
-        readonly Timer timer = new Timer { Interval = 100 };
-
-        public MessageBoxes()
-        {
-            timer.Tick += delegate
-            {
-                for (int i = Application.OpenForms.Count - 1; i >= 0; i--)
-                {
-                    Form f = Application.OpenForms[i];
-                    FieldInfo text = f.GetType().GetField("msgbox_text", Private);
-                    if (text == null) continue;
-                    Shown.Add((string)text.GetValue(f));
-                    f.Close();
-                }
-            };
-            timer.Start();
-        }
-
-        public void Dispose() { timer.Dispose(); }
-    }
-
     static T Field<T>(frmConnector f, string name)
     {
         return (T)typeof(frmConnector).GetField(name, Private).GetValue(f);
@@ -61,7 +36,7 @@ public class WizardTests
     [Fact]
     public void TheWizardStartsOnWelcomeWithTheShippedFiles()
     {
-        using (MessageBoxes boxes = new MessageBoxes())
+        using (PlugTestEnv boxes = new PlugTestEnv())
         using (frmConnector f = Start("language=NL"))
         {
             TabControl pages = Field<TabControl>(f, "tabControl1");
@@ -74,7 +49,7 @@ public class WizardTests
             Assert.Contains("NL", codes);
             Assert.Contains("EN", codes);
             Assert.False(languages.Enabled);
-            Assert.Empty(boxes.Shown);
+            Assert.Empty(boxes.Messages);
             f.Close();
         }
     }
@@ -139,7 +114,7 @@ public class WizardTests
         string export = Path.Combine(Temp, "export");
         Directory.CreateDirectory(export);
         Global.WorkfileFolder = Temp;
-        using (MessageBoxes boxes = new MessageBoxes())
+        using (PlugTestEnv boxes = new PlugTestEnv())
         using (frmConnector f = Start())
         {
             Plug plug = Field<Plug>(f, "Plug");
@@ -194,7 +169,7 @@ public class WizardTests
     [Fact]
     public void TheExportNeedsARepeatedPasswordAndAnExistingFolder()
     {
-        using (MessageBoxes boxes = new MessageBoxes())
+        using (PlugTestEnv boxes = new PlugTestEnv())
         using (frmConnector f = Start())
         {
             Global.Exportfolder = Path.Combine(Temp, "not-there");
@@ -214,7 +189,7 @@ public class WizardTests
     [Fact]
     public void CancelStopsARunningExportAndOtherwiseCloses()
     {
-        using (MessageBoxes boxes = new MessageBoxes())
+        using (PlugTestEnv boxes = new PlugTestEnv())
         using (frmConnector f = Start())
         {
             typeof(frmConnector).GetField("ExportIsRunning", Private).SetValue(f, true);
