@@ -1929,9 +1929,6 @@ namespace IxroFen
             }
             RFC_DB_FLDTable fldt = new RFC_DB_FLDTable();
             RFC_DB_OPTTable optt = new RFC_DB_OPTTable();
-            RFC_DB_OPT opt = new RFC_DB_OPT();
-            opt.Text = "LANGU EQ '" + EscapeValue(LanguageCode) + "'";
-            optt.Add(opt);
             fldt.Add(AddTableColumn("BNAME"));
             fldt.Add(AddTableColumn("PROFS"));
             TAB512Table tt = new TAB512Table();
@@ -3136,7 +3133,9 @@ namespace IxroFen
             DataTable dt = new DataTable();
             for (int i = 0; i < Fields.Count; i++)
             {
-                dt.Columns.Add(Fields[i].Fieldname);
+                // A field asked twice (a dimension that is also a base field) is one column.
+                if (!dt.Columns.Contains(Fields[i].Fieldname))
+                    dt.Columns.Add(Fields[i].Fieldname);
             }
             return dt;
         }
@@ -3214,9 +3213,9 @@ namespace IxroFen
         }
 
         /// <summary>
-        /// Uses the raw field names so that RenameColumnsDataTableTotal can rename them. Adding a
-        /// dimension column fails silently when its name already exists, for example GSBER or an
-        /// empty name, or when both dimensions are the same.
+        /// Uses the raw field names so that RenameColumnsDataTableTotal can rename them. The
+        /// dimension columns get their own names at once, since a dimension field may be one of
+        /// the fields above (GSBER) or the same for both dimensions.
         /// </summary>
         private DataTable CreateDataTableTotal()
         {
@@ -3246,12 +3245,12 @@ namespace IxroFen
             #region Dimensions
             try
             {
-                dt.Columns.Add(GetLedgerMutationDimensionColumnName(Global.SAPDimension1));
+                dt.Columns.Add("CostCenterCode");
             }
             catch { }
             try
             {
-                dt.Columns.Add(GetLedgerMutationDimensionColumnName(Global.SAPDimension2));
+                dt.Columns.Add("CostTypeCode");
             }
             catch { }
             #endregion
@@ -3274,13 +3273,6 @@ namespace IxroFen
             dt.Columns["SHKZG"].ColumnName = "Sign";
             dt.Columns["LIFNR"].ColumnName = "SupplierCode";
             dt.Columns["KUNNR"].ColumnName = "CustomerCode";
-            #region Dimensions
-            // Breaks if both dimensions map to one field or to an existing column, since the
-            // lookup then finds the wrong column or none.
-            dt.Columns[GetLedgerMutationDimensionColumnName(Global.SAPDimension1)].ColumnName = "CostCenterCode";
-            dt.Columns[GetLedgerMutationDimensionColumnName(Global.SAPDimension2)].ColumnName = "CostTypeCode";
-
-            #endregion
             dt.Columns["MWSKZ"].ColumnName = "VATCode";
             dt.Columns["XBLNR"].ColumnName = "Reference";
             dt.Columns["MWSTS"].ColumnName = "VATAmount";
@@ -3440,7 +3432,8 @@ namespace IxroFen
             else
             {
                 objmemInfo = new MEMORY_INFO();
-                GlobalMemoryStatus(ref objmemInfo);
+                // kernel32 is there on Windows only; elsewhere the memory figures stay 0.
+                try { GlobalMemoryStatus(ref objmemInfo); } catch (TypeLoadException) { }
                 string Memory = ((objmemInfo.dwTotalPageFile - objmemInfo.dwAvailPageFile) / 1024 / 1024).ToString() + " MB";
                 TimeStamp = TimeStamp + Memory.PadLeft(12, ' ');
                 Memory = (objmemInfo.dwAvailPhys / 1024 / 1024).ToString() + " MB";

@@ -52,6 +52,8 @@ namespace IxroFen
             Global.SAPDefaultDimensions = chkDefaultDimensions.Checked;
             Global.SAPExcludeDefaultUMSKZ = chkDefaultFieldStatusGroup.Checked;
             Global.SAPExcludeDefaultBSTAT = chkDefaultStatusJournal.Checked;
+            Global.SAPExcludeUMSKZ = txtUMSKZ.Text;
+            Global.SAPExcludeBSTAT = txtBSTAT.Text;
             this.DialogResult = DialogResult.OK;
         }
 
@@ -74,8 +76,7 @@ namespace IxroFen
             if (chkDefaultFieldStatusGroup.Checked)
             {
                 txtUMSKZ.Enabled = false;
-                // The shown text matches the default indicators SAPclass uses, but it is never
-                // read back.
+                // The shown text matches the default indicators SAPclass uses.
                 txtUMSKZ.Text = "R,F";
             }
             else
