@@ -25,8 +25,10 @@ public class WizardTests
         return (T)typeof(frmConnector).GetField(name, Private).GetValue(f);
     }
 
+    // The wizard starts with no saved plug: a plug saved by another test would open its dialog.
     static frmConnector Start(params string[] args)
     {
+        Global.PlugId = 0;
         frmConnector f = new frmConnector(args);
         f.Show();
         Application.DoEvents();
