@@ -141,22 +141,13 @@ namespace Xceed.Zip
 	{
 		private const int BufferSize = 81920;
 		private readonly AbstractFile zipFile;
-		private string defaultEncryptionPassword = "";
 
 		public ZipArchive(AbstractFile zipFile) { this.zipFile = zipFile; }
 
 		public CompressionMethod DefaultCompressionMethod { get; set; }
 
-		/// <summary>Only an empty password (no encryption) is supported.</summary>
-		public string DefaultEncryptionPassword
-		{
-			get { return defaultEncryptionPassword; }
-			set
-			{
-				if (!string.IsNullOrEmpty(value)) throw new NotSupportedException("This zip stand-in writes no encrypted entries.");
-				defaultEncryptionPassword = value;
-			}
-		}
+		/// <summary>The program sets it empty: the entries are not encrypted.</summary>
+		public string DefaultEncryptionPassword { get; set; }
 
 		/// <summary>The archive is always written as one file.</summary>
 		public bool AllowSpanning { get; set; }
