@@ -277,24 +277,17 @@ public class OdbcPlugTests
         }
     }
 
-    // Omnivers 8.5's own SQL names the schema PUB, so its tables live in PostgreSQL (.ci/run starts
-    // it, with a superuser role for the user that runs the tests, reached over the local socket).
-    // The user picks the data source and logs on with a login of the database.
+    // Omnivers 8.5's own SQL names the schema PUB, so its tables live in PostgreSQL. The user picks the data source and logs on with a login of the database.
     [Fact]
     public void Omnivers85LogsOnThroughItsDataSourceAndExportsAnAdministration()
     {
-        const string Server = "Driver={PostgreSQL Unicode};Servername=/var/run/postgresql;Database=";
-        string database = "omnivers" + Guid.NewGuid().ToString("N");
-        PlugTestEnv.Execute(Server + "postgres", "CREATE DATABASE " + database,
-            "DO $$BEGIN CREATE ROLE omnivers LOGIN; EXCEPTION WHEN duplicate_object THEN NULL; END$$",
-            "ALTER ROLE omnivers PASSWORD 'geheim'");
         const string Invoice = "(cdadmin text, {0} text, dagboek text, boekjaar int, periode int, factnr text, factdatum date, \"SYS-DATE\" date,"
             + " \"omschr-30\" text, betkenm text, factbtw numeric, \"factbdr-lv\" numeric, \"factbdr-incl\" numeric, \"SYS-USER\" text,"
             + " vervaldatum date, factsaldo numeric, \"datum-manen\" date, cdvaluta text, \"factbdr-vv\" numeric, \"factsaldo-vv\" numeric)";
         const string Relation = "(cdadmin text, {0} text, naamorg text, adres text, postcode text, plaats text, btwnr text, vervaldgnbet int, adresdelen text)";
-        try
+        using (PlugTestEnv env = new PlugTestEnv())
         {
-            PlugTestEnv.Execute(Server + database,
+            env.AddPostgreSqlDataSource("Omnivers", "omnivers", "geheim",
                 "CREATE SCHEMA pub",
                 "CREATE TABLE pub.\"sb-02\"(cdadmin text, naam text)",
                 "INSERT INTO pub.\"sb-02\" VALUES ('1','Omnivers BV')",
@@ -325,51 +318,43 @@ public class OdbcPlugTests
                 "CREATE TABLE pub.autogroep(cdautogrp text, \"omschr-30\" text)",
                 "GRANT USAGE ON SCHEMA pub TO omnivers",
                 "GRANT SELECT ON ALL TABLES IN SCHEMA pub TO omnivers");
-            using (PlugTestEnv env = new PlugTestEnv())
+            Global.Omnivers8DSN = "";
+            Global.OmniversLoginName = "";
+            env.Answer<frmSelectDSN>(f => PlugTestEnv.ChooseDataSource(f, "Omnivers"));
+            env.Answer<frmLogin>(f =>
             {
-                env.AddDataSource("Omnivers", "PostgreSQL Unicode", "Servername", "localhost", "Port", "5432", "Database", database);
-                Global.Omnivers8DSN = "";
-                Global.OmniversLoginName = "";
-                env.Answer<frmSelectDSN>(f => PlugTestEnv.ChooseDataSource(f, "Omnivers"));
-                env.Answer<frmLogin>(f =>
-                {
-                    PlugTestEnv.Set(f, "txtLoginName", "omnivers");
-                    PlugTestEnv.Set(f, "txtPassword", "geheim");
-                    PlugTestEnv.Click(f, "cmdOK");
-                });
+                PlugTestEnv.Set(f, "txtLoginName", "omnivers");
+                PlugTestEnv.Set(f, "txtPassword", "geheim");
+                PlugTestEnv.Click(f, "cmdOK");
+            });
 
-                Plug plug = Start(36);
-                DataRow admin = LogOn(plug, 2023, 2023, 1, 12);
-                Dictionary<Plug.Tables, DataTable> t = PlugTestEnv.ReadTables(plug);
+            Plug plug = Start(36);
+            DataRow admin = LogOn(plug, 2023, 2023, 1, 12);
+            Dictionary<Plug.Tables, DataTable> t = PlugTestEnv.ReadTables(plug);
 
-                Assert.Equal(new[] { "frmSelectDSN", "frmLogin" }, env.Dialogs);
-                Assert.Empty(env.Messages);
-                Assert.Equal("1|Omnivers BV", admin["dbname"] + "|" + admin["name"]);
-                Assert.Equal(new[] { "1", "2" }, Column(t[Plug.Tables.Ledger], "LedgerTypeID"));
-                Assert.Equal(new[] { "1", "2", "3", "4" }, Column(t[Plug.Tables.Journal], "JournalTypeID"));
-                Assert.Equal("D1|Kerkstraat12|Breda", string.Join("|", t[Plug.Tables.Customer].Rows[0]["Code"], t[Plug.Tables.Customer].Rows[0]["Address"], t[Plug.Tables.Customer].Rows[0]["City"]));
-                DataTable lm = t[Plug.Tables.LedgerMutation];
-                Assert.Equal(new[] { "F1", "F1", "F1", "2023_MEM_8" }, Column(lm, "JournalEntryNumber"));
-                Assert.Equal(new[] { "0", "0", "121", "5" }, Column(lm, "DebitAmount"));
-                Assert.Equal(new[] { "21", "100", "0", "0" }, Column(lm, "CreditAmount"));
-                // The VAT line's code and amount go to the turnover line that follows it.
-                Assert.Equal(new[] { "", "BT1-H", "", "" }, Column(lm, "VATcode"));
-                Assert.Equal(new[] { "0", "-21", "0", "0" }, Column(lm, "VATAmount"));
-                Assert.Equal(new[] { "|", "|", "D1|", "|" }, lm.Rows.Cast<DataRow>().Select(r => r["CustomerCode"] + "|" + r["SupplierCode"]));
-                Assert.Equal(new[] { "15-03-2023", "15-03-2023", "15-03-2023", "31-03-2023" }, Column(lm, "Date"));
-                DataRow cm = Assert.Single(t[Plug.Tables.CustomerMutation].Rows.Cast<DataRow>());
-                Assert.Equal("121.00|100.00|15-03-2023|16-03-2023", cm["TotalAmount"] + "|" + cm["NettAmount"] + "|" + cm["InvoiceDate"] + "|" + cm["EntryDate"]);
-                // A foreign currency's open amount is converted at the invoice's own rate.
-                DataRow ar = Assert.Single(t[Plug.Tables.AccountsReceivable].Rows.Cast<DataRow>());
-                Assert.Equal("F1|60.0", ar["InvoiceNumber"] + "|" + ar["OpenAmount"]);
-                Assert.Equal("CustomerCode", ar.Table.Columns[0].ColumnName);
-                Assert.Equal("BT1|21", t[Plug.Tables.VATcode].Rows[0]["Code"] + "|" + t[Plug.Tables.VATcode].Rows[0]["Percentage"]);
-                Assert.Equal("JAN|Jan Jansen", string.Join("|", t[Plug.Tables.User].Rows[0].ItemArray));
-            }
-        }
-        finally
-        {
-            PlugTestEnv.Execute(Server + "postgres", "DROP DATABASE " + database + " WITH (FORCE)");
+            Assert.Equal(new[] { "frmSelectDSN", "frmLogin" }, env.Dialogs);
+            Assert.Empty(env.Messages);
+            Assert.Equal("1|Omnivers BV", admin["dbname"] + "|" + admin["name"]);
+            Assert.Equal(new[] { "1", "2" }, Column(t[Plug.Tables.Ledger], "LedgerTypeID"));
+            Assert.Equal(new[] { "1", "2", "3", "4" }, Column(t[Plug.Tables.Journal], "JournalTypeID"));
+            Assert.Equal("D1|Kerkstraat12|Breda", string.Join("|", t[Plug.Tables.Customer].Rows[0]["Code"], t[Plug.Tables.Customer].Rows[0]["Address"], t[Plug.Tables.Customer].Rows[0]["City"]));
+            DataTable lm = t[Plug.Tables.LedgerMutation];
+            Assert.Equal(new[] { "F1", "F1", "F1", "2023_MEM_8" }, Column(lm, "JournalEntryNumber"));
+            Assert.Equal(new[] { "0", "0", "121", "5" }, Column(lm, "DebitAmount"));
+            Assert.Equal(new[] { "21", "100", "0", "0" }, Column(lm, "CreditAmount"));
+            // The VAT line's code and amount go to the turnover line that follows it.
+            Assert.Equal(new[] { "", "BT1-H", "", "" }, Column(lm, "VATcode"));
+            Assert.Equal(new[] { "0", "-21", "0", "0" }, Column(lm, "VATAmount"));
+            Assert.Equal(new[] { "|", "|", "D1|", "|" }, lm.Rows.Cast<DataRow>().Select(r => r["CustomerCode"] + "|" + r["SupplierCode"]));
+            Assert.Equal(new[] { "15-03-2023", "15-03-2023", "15-03-2023", "31-03-2023" }, Column(lm, "Date"));
+            DataRow cm = Assert.Single(t[Plug.Tables.CustomerMutation].Rows.Cast<DataRow>());
+            Assert.Equal("121.00|100.00|15-03-2023|16-03-2023", cm["TotalAmount"] + "|" + cm["NettAmount"] + "|" + cm["InvoiceDate"] + "|" + cm["EntryDate"]);
+            // A foreign currency's open amount is converted at the invoice's own rate.
+            DataRow ar = Assert.Single(t[Plug.Tables.AccountsReceivable].Rows.Cast<DataRow>());
+            Assert.Equal("F1|60.0", ar["InvoiceNumber"] + "|" + ar["OpenAmount"]);
+            Assert.Equal("CustomerCode", ar.Table.Columns[0].ColumnName);
+            Assert.Equal("BT1|21", t[Plug.Tables.VATcode].Rows[0]["Code"] + "|" + t[Plug.Tables.VATcode].Rows[0]["Percentage"]);
+            Assert.Equal("JAN|Jan Jansen", string.Join("|", t[Plug.Tables.User].Rows[0].ItemArray));
         }
     }
 }

@@ -14,7 +14,9 @@ using Microsoft.Win32;
 /// its own (ODBCINI, read by unixODBC at each connect) on SQLite databases made from SQL, values
 /// in Mono's file registry (MONO_REGISTRY_PATH, set by tests/run.sh), a Plug made as the wizard
 /// makes it, dialogs answered as a user answers them, and a table read as the export reads it.
-/// Message boxes are closed and their texts kept in Messages.
+/// Message boxes are closed and their texts kept in Messages. Where a connector's given SQL needs
+/// a server, its data sources go to PostgreSQL (.ci/run starts it, with a superuser role for the
+/// user that runs the tests, reached over the local socket).
 /// </summary>
 public sealed class PlugTestEnv : IDisposable
 {
@@ -27,6 +29,8 @@ public sealed class PlugTestEnv : IDisposable
     readonly Dictionary<Type, Action<Form>> answers = new Dictionary<Type, Action<Form>>();
     readonly List<Form> seen = new List<Form>();
     readonly Timer timer = new Timer { Interval = 50 };
+    readonly List<string> databases = new List<string>();
+    const string PostgreSql = "Driver={PostgreSQL Unicode};Servername=/var/run/postgresql;Database=";
 
     public PlugTestEnv()
     {
@@ -54,6 +58,8 @@ public sealed class PlugTestEnv : IDisposable
     {
         timer.Dispose();
         OdbcConnection.ReleaseObjectPool();
+        foreach (string database in databases)
+            Execute(PostgreSql + "postgres", "DROP DATABASE " + database + " WITH (FORCE)");
         try { Directory.Delete(Folder, true); } catch { }
     }
 
@@ -65,6 +71,21 @@ public sealed class PlugTestEnv : IDisposable
         string path = Path.Combine(Folder, name + ".db");
         Execute("Driver=SQLite3;Database=" + path, statements);
         return path;
+    }
+
+    /// <summary>
+    /// A data source on a new PostgreSQL database made by the statements, dropped on Dispose. The
+    /// login logs on to it with its password over TCP and reads what the statements grant it.
+    /// </summary>
+    public void AddPostgreSqlDataSource(string dsn, string login, string password, params string[] statements)
+    {
+        string database = dsn.ToLowerInvariant() + Guid.NewGuid().ToString("N");
+        Execute(PostgreSql + "postgres", "CREATE DATABASE " + database,
+            "DO $$BEGIN CREATE ROLE " + login + " LOGIN; EXCEPTION WHEN duplicate_object THEN NULL; END$$",
+            "ALTER ROLE " + login + " PASSWORD '" + password + "'");
+        databases.Add(database);
+        Execute(PostgreSql + database, statements);
+        AddDataSource(dsn, "PostgreSQL Unicode", "Servername", "localhost", "Port", "5432", "Database", database);
     }
 
     public static void Execute(string connectionString, params string[] statements)

@@ -9,9 +9,10 @@ using Xunit;
 
 /// <summary>
 /// The plugs that reach their package through a stand-in under stubs/: Abacus (Pervasive),
-/// Oracle (CoreLab) and Imuis213 (Borland) onto ODBC data sources on SQLite, SAP onto a folder
-/// of table files, Axapta3 onto an object server that finds nothing. Each goes the wizard's way:
-/// the plug, its dialogs, the administrations, LogOn, the period, then every table it exports.
+/// Oracle (CoreLab) and Imuis213 (Borland) onto ODBC data sources on SQLite (Oracle's on
+/// PostgreSQL), SAP onto a folder of table files, Axapta3 onto an object server that finds
+/// nothing. Each goes the wizard's way: the plug, its dialogs, the administrations, LogOn, the
+/// period, then every table it exports.
 /// </summary>
 public class StandInPlugTests
 {
@@ -274,47 +275,90 @@ public class StandInPlugTests
         }
     }
 
-    // CoreLab onto ODBC: frmOraDirect's database name is the data source. The connection opens,
-    // but the administrations are read with Oracle's own TO_CHAR, which SQLite lacks, so the run
-    // here ends at the plug's message; a second logon dialog would be cancelled.
+    // CoreLab onto ODBC: frmOraDirect's database name is the data source, on PostgreSQL, which
+    // has the to_date and to_char of the connector's SQL (Oracle's one-argument TO_CHAR is made
+    // in the database). LogOn finds the unit's set of books and its account segment; the ledger
+    // type (the fifth character of the compiled attributes) E/R becomes 2, else 1; lines of
+    // another currency or year, invoices before the opening date and settled ones are left out.
     [Fact]
-    public void OracleReachesItsDatabaseThroughCoreLab()
+    public void OracleExportsAnOperatingUnitThroughCoreLab()
     {
         using (PlugTestEnv env = new PlugTestEnv())
         {
-            string db = env.CreateDatabase("oracle",
-                "CREATE TABLE hr_organization_information (organization_id INTEGER, org_information3 TEXT, org_information_context TEXT)",
-                "CREATE TABLE hr_all_organization_units (organization_id INTEGER, name TEXT)",
-                "CREATE TABLE gl_sets_of_books (set_of_books_id INTEGER, name TEXT, chart_of_accounts_id INTEGER, currency_code TEXT)");
-            env.AddDataSource("EBS", "SQLite3", "Database", db);
+            env.AddPostgreSqlDataSource("EBS", "apps", "apps",
+                "CREATE FUNCTION to_char(numeric) RETURNS text LANGUAGE sql AS 'SELECT $1::text'",
+                "CREATE TABLE hr_organization_information (organization_id numeric, org_information3 text, org_information_context text)",
+                "INSERT INTO hr_organization_information VALUES (101, '1', 'Operating Unit Information'), (101, '9', 'Other')",
+                "CREATE TABLE hr_all_organization_units (organization_id numeric, name text)",
+                "INSERT INTO hr_all_organization_units VALUES (101, 'Vision NL')",
+                "CREATE TABLE gl_sets_of_books (set_of_books_id numeric, name text, chart_of_accounts_id numeric, currency_code text, period_set_name text)",
+                "INSERT INTO gl_sets_of_books VALUES (1, 'Boeken NL', 50101, 'EUR', 'Kalender')",
+                "CREATE TABLE fnd_segment_attribute_values (id_flex_code text, id_flex_num numeric, segment_attribute_type text, attribute_value text, application_column_name text)",
+                "INSERT INTO fnd_segment_attribute_values VALUES ('GL#', 50101, 'GL_ACCOUNT', 'Y', 'SEGMENT3'), ('GL#', 50101, 'GL_BALANCING', 'Y', 'SEGMENT1'), ('GL#', 50101, 'GL_ACCOUNT', 'N', 'SEGMENT1')",
+                "CREATE TABLE fnd_id_flex_segments (flex_value_set_id numeric, id_flex_num numeric, application_column_name text, application_id numeric, id_flex_code text)",
+                "INSERT INTO fnd_id_flex_segments VALUES (1002, 50101, 'SEGMENT3', 101, 'GL#'), (1001, 50101, 'SEGMENT1', 101, 'GL#')",
+                "CREATE TABLE fnd_flex_values (flex_value_id numeric, flex_value_set_id numeric, flex_value text, compiled_value_attributes text)",
+                "INSERT INTO fnd_flex_values VALUES (11, 1002, '1300', 'Y\nY\nA'), (12, 1002, '8000', 'Y\nY\nR'), (13, 1001, '01', 'Y\nY\nE')",
+                "CREATE TABLE fnd_flex_values_tl (flex_value_id numeric, language text, description text)",
+                "INSERT INTO fnd_flex_values_tl VALUES (11, 'US', 'Debiteuren'), (12, 'US', 'Omzet'), (12, 'NL', 'Omzet NL'), (13, 'US', 'Bedrijf')",
+                "CREATE TABLE po_vendors (vendor_id numeric, segment1 text, vendor_name text)",
+                "INSERT INTO po_vendors VALUES (201, 'L1', 'Leverancier BV')",
+                "CREATE TABLE ra_customers (customer_id numeric, customer_number text, customer_name text)",
+                "INSERT INTO ra_customers VALUES (301, 'K1', 'Klant BV')",
+                "CREATE TABLE gl_je_sources (je_source_name text, user_je_source_name text)",
+                "INSERT INTO gl_je_sources VALUES ('Receivables', 'Debiteuren')",
+                "CREATE TABLE gl_code_combinations (code_combination_id numeric, segment1 text, segment3 text)",
+                "INSERT INTO gl_code_combinations VALUES (1, '01', '8000'), (2, '01', '1300')",
+                "CREATE TABLE gl_je_headers (je_header_id numeric, doc_sequence_value numeric, je_source text, set_of_books_id numeric, currency_code text)",
+                "INSERT INTO gl_je_headers VALUES (1, 7, 'Receivables', 1, 'EUR'), (2, 8, 'Receivables', 1, 'USD'), (3, 9, 'Receivables', 1, 'EUR')",
+                "CREATE TABLE gl_periods (period_set_name text, period_name text, period_year numeric, period_num numeric)",
+                "INSERT INTO gl_periods VALUES ('Kalender', 'MAR-23', 2023, 3), ('Kalender', 'DEC-22', 2022, 12)",
+                "CREATE TABLE gl_je_lines (je_header_id numeric, code_combination_id numeric, period_name text, effective_date date, accounted_dr numeric, accounted_cr numeric, description text)",
+                "INSERT INTO gl_je_lines VALUES (1, 2, 'MAR-23', '2023-03-15', 121, NULL, 'Factuur F1'), (1, 1, 'MAR-23', '2023-03-15', NULL, 121, 'Factuur F1'),"
+                    + " (2, 1, 'MAR-23', '2023-03-15', NULL, 50, 'Dollars'), (3, 1, 'DEC-22', '2022-12-20', NULL, 60, 'Vorig jaar')",
+                "CREATE TABLE ra_customer_trx_all (customer_trx_id numeric, trx_number text, trx_date date, bill_to_customer_id numeric, org_id numeric)",
+                "INSERT INTO ra_customer_trx_all VALUES (401, 'F1', '2023-03-15', 301, 101), (402, 'F0', '2022-12-20', 301, 101)",
+                "CREATE TABLE ar_payment_schedules_all (customer_trx_id numeric, due_date date, amount_due_original numeric, tax_original numeric, amount_due_remaining numeric)",
+                "INSERT INTO ar_payment_schedules_all VALUES (401, '2023-04-14', 121, 21, 121), (402, '2023-01-19', 60, NULL, 0)",
+                "CREATE TABLE ap_invoices_all (vendor_id numeric, invoice_num text, invoice_date date, gl_date date, invoice_amount numeric, tax_amount numeric, amount_paid numeric, org_id numeric)",
+                "INSERT INTO ap_invoices_all VALUES (201, 'I1', '2023-02-01', '2023-02-02', 242, 42, 100, 101), (201, 'I2', '2023-02-05', '2023-02-05', 50, NULL, 50, 101)",
+                "CREATE TABLE ap_tax_codes_all (tax_code text, description text, tax_rate numeric, org_id numeric)",
+                "INSERT INTO ap_tax_codes_all VALUES ('H', 'Hoog', 21, 101), ('X', 'Ander', 0, 102)",
+                "GRANT SELECT ON ALL TABLES IN SCHEMA public TO apps");
             Global.OracleConnectMethod = "";
-            Global.OracleConnectionString = "";
-            int shown = 0;
+            Global.BeginBalansDate = new DateTime(2020, 1, 1);
+            Global.OpenAccountsDate = new DateTime(2023, 12, 31);
             env.Answer<frmOraDirect>(f =>
             {
-                if (shown++ > 0)
-                {
-                    PlugTestEnv.Click(f, "cmdCancel");
-                    return;
-                }
                 PlugTestEnv.Click(f, "rbConnectionData");
                 PlugTestEnv.Set(f, "txtServer", "ebs-host");
-                PlugTestEnv.Find<NumericUpDown>(f, "numPort").Value = 1522;
                 PlugTestEnv.Set(f, "txtDatabase", "EBS");
                 PlugTestEnv.Set(f, "txtUID", "apps");
                 PlugTestEnv.Set(f, "txtPWD", "apps");
                 PlugTestEnv.Click(f, "cmdOK");
             });
 
-            Plug plug = PlugTestEnv.NewPlug();
-            Assert.True(plug.SetCurrentPlug(PlugTestEnv.PlugId(plug, 32)));
-            Assert.Equal("1", Global.OracleConnectMethod);
-            Assert.Equal("EBS", Global.OracleDatabase);
-            plug.GetAdministrations();
+            Plug plug = Start(32, 2023, 1, 12);
 
-            Assert.Null(plug.dtAdmins);
+            Assert.Equal("101,Vision NL (Boeken NL)", Rows(plug.dtAdmins, "dbname", "name"));
+            Dictionary<Plug.Tables, DataTable> t = PlugTestEnv.ReadTables(plug);
+            // The connector's queries have no ORDER BY.
+            Func<Plug.Tables, string[], string> sorted = (table, columns) =>
+                string.Join(" | ", Rows(t[table], columns).Split(new[] { " | " }, StringSplitOptions.None).OrderBy(r => r, StringComparer.Ordinal));
+            Assert.Equal("1300,Debiteuren,1 | 8000,Omzet,2", sorted(Plug.Tables.Ledger, new[] { "Code", "Name", "LedgerTypeID" }));
+            Assert.Equal("L1,Leverancier BV", Rows(t[Plug.Tables.Supplier], "Code", "Name"));
+            Assert.Equal("K1,Klant BV", Rows(t[Plug.Tables.Customer], "Code", "Name"));
+            Assert.Equal("Receivables,4", Rows(t[Plug.Tables.Journal], "Code", "JournalTypeID"));
+            string day = new DateTime(2023, 3, 15).ToString();
+            Assert.Equal("1300,7," + day + ",121,121,0 | 8000,7," + day + ",-121,0,121",
+                sorted(Plug.Tables.LedgerMutation, new[] { "LedgerCode", "JournalEntryNumber", "Date", "Amount", "DebitAmount", "CreditAmount" }));
+            Assert.Equal("K1,F1,121,21,100", Rows(t[Plug.Tables.CustomerMutation], "CustomerCode", "InvoiceNumber", "TotalAmount", "VATamount", "NettAmount"));
+            Assert.Equal("L1,I1,242,42,200 | L1,I2,50,0,50", sorted(Plug.Tables.SupplierMutation, new[] { "SupplierCode", "InvoiceNumber", "TotalAmount", "VATamount", "NettAmount" }));
+            Assert.Equal("H,Hoog,21", Rows(t[Plug.Tables.VATcode], "Code", "Name", "Percentage"));
+            Assert.Equal("L1,I1,142", Rows(t[Plug.Tables.AccountsPayable], "SupplierCode", "InvoiceNumber", "OpenAmount"));
+            Assert.Equal("K1,F1,121", Rows(t[Plug.Tables.AccountsReceivable], "CustomerCode", "InvoiceNumber", "OpenAmount"));
             Assert.Equal(new[] { "frmOraDirect" }, env.Dialogs);
-            Assert.Contains("TO_CHAR", Assert.Single(env.Messages));
+            Assert.Empty(env.Messages);
         }
     }
 
