@@ -11,6 +11,7 @@
 using System;
 using System.Data;
 using System.Data.Odbc;
+using Stubs;
 using Borland.Data.Common;
 
 namespace Borland.Data.Common
@@ -54,7 +55,7 @@ namespace Borland.Data.Provider
                     case "PASSWORD": pwd = val; break;
                 }
             }
-            Odbc.ConnectionString = "DSN=" + Quote(dsn) + ";UID=" + Quote(uid) + ";PWD=" + Quote(pwd);
+            Odbc.ConnectionString = OdbcHandOn.Connect(dsn, uid, pwd);
         }
 
         public ConnectionState State
@@ -64,24 +65,12 @@ namespace Borland.Data.Provider
 
         public void Open()
         {
-            try
-            {
-                Odbc.Open();
-            }
-            catch (OdbcException e)
-            {
-                throw BdpException.From(e);
-            }
+            OdbcHandOn.Run(() => Odbc.Open(), BdpException.From);
         }
 
         public void Close()
         {
             Odbc.Close();
-        }
-
-        private static string Quote(string value)
-        {
-            return value.IndexOfAny(new[] { ';', '{', '}' }) < 0 ? value : "{" + value.Replace("}", "}}") + "}";
         }
     }
 
@@ -96,26 +85,12 @@ namespace Borland.Data.Provider
 
         public BdpDataReader ExecuteReader()
         {
-            try
-            {
-                return new BdpDataReader(cmd.ExecuteReader());
-            }
-            catch (OdbcException e)
-            {
-                throw BdpException.From(e);
-            }
+            return OdbcHandOn.Run(() => new BdpDataReader(cmd.ExecuteReader()), BdpException.From);
         }
 
         public object ExecuteScalar()
         {
-            try
-            {
-                return cmd.ExecuteScalar();
-            }
-            catch (OdbcException e)
-            {
-                throw BdpException.From(e);
-            }
+            return OdbcHandOn.Run(() => cmd.ExecuteScalar(), BdpException.From);
         }
     }
 
@@ -135,14 +110,7 @@ namespace Borland.Data.Provider
 
         public bool Read()
         {
-            try
-            {
-                return rdr.Read();
-            }
-            catch (OdbcException e)
-            {
-                throw BdpException.From(e);
-            }
+            return OdbcHandOn.Run(() => rdr.Read(), BdpException.From);
         }
 
         public string GetName(int i)
@@ -157,14 +125,7 @@ namespace Borland.Data.Provider
 
         public object GetValue(int i)
         {
-            try
-            {
-                return rdr.GetValue(i);
-            }
-            catch (OdbcException e)
-            {
-                throw BdpException.From(e);
-            }
+            return OdbcHandOn.Run(() => rdr.GetValue(i), BdpException.From);
         }
 
         public void Close()
@@ -184,14 +145,7 @@ namespace Borland.Data.Provider
 
         public int Fill(DataTable dataTable)
         {
-            try
-            {
-                return adapter.Fill(dataTable);
-            }
-            catch (OdbcException e)
-            {
-                throw BdpException.From(e);
-            }
+            return OdbcHandOn.Run(() => adapter.Fill(dataTable), BdpException.From);
         }
     }
 }

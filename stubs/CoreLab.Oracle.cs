@@ -13,6 +13,7 @@ using System;
 using System.Data;
 using System.Data.Common;
 using System.Data.Odbc;
+using Stubs;
 
 namespace CoreLab.Oracle
 {
@@ -74,21 +75,8 @@ namespace CoreLab.Oracle
         public void Open()
         {
             string dsn = string.IsNullOrEmpty(Sid) ? Server : Sid;
-            Odbc.ConnectionString = "DSN=" + Quote(dsn) + ";UID=" + Quote(UserId) + ";PWD=" + Quote(Password);
-            try
-            {
-                Odbc.Open();
-            }
-            catch (OdbcException e)
-            {
-                throw OracleException.From(e);
-            }
-        }
-
-        private static string Quote(string value)
-        {
-            value = value ?? "";
-            return value.IndexOfAny(new[] { ';', '{', '}' }) < 0 && value.Trim() == value ? value : "{" + value.Replace("}", "}}") + "}";
+            Odbc.ConnectionString = OdbcHandOn.Connect(dsn, UserId, Password);
+            OdbcHandOn.Run(() => Odbc.Open(), OracleException.From);
         }
     }
 
@@ -109,26 +97,12 @@ namespace CoreLab.Oracle
 
         public OracleDataReader ExecuteReader()
         {
-            try
-            {
-                return new OracleDataReader(cmd.ExecuteReader());
-            }
-            catch (OdbcException e)
-            {
-                throw OracleException.From(e);
-            }
+            return OdbcHandOn.Run(() => new OracleDataReader(cmd.ExecuteReader()), OracleException.From);
         }
 
         public object ExecuteScalar()
         {
-            try
-            {
-                return cmd.ExecuteScalar();
-            }
-            catch (OdbcException e)
-            {
-                throw OracleException.From(e);
-            }
+            return OdbcHandOn.Run(() => cmd.ExecuteScalar(), OracleException.From);
         }
     }
 
@@ -153,14 +127,7 @@ namespace CoreLab.Oracle
 
         public bool Read()
         {
-            try
-            {
-                return rdr.Read();
-            }
-            catch (OdbcException e)
-            {
-                throw OracleException.From(e);
-            }
+            return OdbcHandOn.Run(() => rdr.Read(), OracleException.From);
         }
 
         public string GetName(int i)
@@ -175,14 +142,7 @@ namespace CoreLab.Oracle
 
         public object GetValue(int i)
         {
-            try
-            {
-                return rdr.GetValue(i);
-            }
-            catch (OdbcException e)
-            {
-                throw OracleException.From(e);
-            }
+            return OdbcHandOn.Run(() => rdr.GetValue(i), OracleException.From);
         }
 
         public void Close()
@@ -202,14 +162,7 @@ namespace CoreLab.Oracle
 
         public int Fill(DataTable dataTable)
         {
-            try
-            {
-                return adapter.Fill(dataTable);
-            }
-            catch (OdbcException e)
-            {
-                throw OracleException.From(e);
-            }
+            return OdbcHandOn.Run(() => adapter.Fill(dataTable), OracleException.From);
         }
 
         public void Dispose()

@@ -10,6 +10,7 @@ using System;
 using System.Data;
 using System.Data.Common;
 using System.Data.Odbc;
+using Stubs;
 
 namespace Pervasive.Data.SqlClient
 {
@@ -45,7 +46,7 @@ namespace Pervasive.Data.SqlClient
                     case "PWD": pwd = val; break;
                 }
             }
-            Odbc.ConnectionString = "DSN=" + Quote(dsn) + ";UID=" + Quote(uid) + ";PWD=" + Quote(pwd);
+            Odbc.ConnectionString = OdbcHandOn.Connect(dsn, uid, pwd);
         }
 
         public ConnectionState State
@@ -55,19 +56,7 @@ namespace Pervasive.Data.SqlClient
 
         public void Open()
         {
-            try
-            {
-                Odbc.Open();
-            }
-            catch (OdbcException e)
-            {
-                throw PsqlException.From(e);
-            }
-        }
-
-        private static string Quote(string value)
-        {
-            return value.IndexOfAny(new[] { ';', '{', '}' }) < 0 ? value : "{" + value.Replace("}", "}}") + "}";
+            OdbcHandOn.Run(() => Odbc.Open(), PsqlException.From);
         }
     }
 
@@ -88,14 +77,7 @@ namespace Pervasive.Data.SqlClient
 
         public PsqlDataReader ExecuteReader()
         {
-            try
-            {
-                return new PsqlDataReader(cmd.ExecuteReader());
-            }
-            catch (OdbcException e)
-            {
-                throw PsqlException.From(e);
-            }
+            return OdbcHandOn.Run(() => new PsqlDataReader(cmd.ExecuteReader()), PsqlException.From);
         }
     }
 
@@ -120,14 +102,7 @@ namespace Pervasive.Data.SqlClient
 
         public bool Read()
         {
-            try
-            {
-                return rdr.Read();
-            }
-            catch (OdbcException e)
-            {
-                throw PsqlException.From(e);
-            }
+            return OdbcHandOn.Run(() => rdr.Read(), PsqlException.From);
         }
 
         public string GetName(int i)
@@ -142,14 +117,7 @@ namespace Pervasive.Data.SqlClient
 
         public object GetValue(int i)
         {
-            try
-            {
-                return rdr.GetValue(i);
-            }
-            catch (OdbcException e)
-            {
-                throw PsqlException.From(e);
-            }
+            return OdbcHandOn.Run(() => rdr.GetValue(i), PsqlException.From);
         }
 
         public void Close()
@@ -169,14 +137,7 @@ namespace Pervasive.Data.SqlClient
 
         public int Fill(DataTable dataTable)
         {
-            try
-            {
-                return adapter.Fill(dataTable);
-            }
-            catch (OdbcException e)
-            {
-                throw PsqlException.From(e);
-            }
+            return OdbcHandOn.Run(() => adapter.Fill(dataTable), PsqlException.From);
         }
     }
 }

@@ -1,0 +1,44 @@
+// Part of the ODBC stand-ins (stubs/CoreLab.Oracle.cs, stubs/Pervasive.Data.SqlClient.cs, stubs/Borland.Data.cs):
+// what the three share in handing their calls on to System.Data.Odbc.
+using System;
+using System.Data.Odbc;
+
+namespace Stubs
+{
+    internal static class OdbcHandOn
+    {
+        /// <summary>
+        /// Runs an ODBC call; an ODBC failure comes out as the stand-in's own exception, made by Wrap.
+        /// </summary>
+        internal static T Run<T>(Func<T> Call, Func<OdbcException, Exception> Wrap)
+        {
+            try
+            {
+                return Call();
+            }
+            catch (OdbcException e)
+            {
+                throw Wrap(e);
+            }
+        }
+
+        internal static void Run(Action Call, Func<OdbcException, Exception> Wrap)
+        {
+            Run(() => { Call(); return 0; }, Wrap);
+        }
+
+        /// <summary>
+        /// The ODBC connection string of a data source with its user and password.
+        /// </summary>
+        internal static string Connect(string Dsn, string Uid, string Pwd)
+        {
+            return "DSN=" + Quote(Dsn) + ";UID=" + Quote(Uid) + ";PWD=" + Quote(Pwd);
+        }
+
+        private static string Quote(string Value)
+        {
+            Value = Value ?? "";
+            return Value.IndexOfAny(new[] { ';', '{', '}' }) < 0 && Value.Trim() == Value ? Value : "{" + Value.Replace("}", "}}") + "}";
+        }
+    }
+}
