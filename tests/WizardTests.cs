@@ -106,13 +106,16 @@ public class WizardTests
         return File.ReadAllText(file + ".csv");
     }
 
-    // Plug 7 through the wizard's own steps: the audit file, the check page with a password, and
-    // the export to a zip holding one .aac per table with rows, and AdmInfo.xml.
+    // Plug 7 through the wizard's own steps: the audit file (a file chosen before it leaves
+    // nothing), the check page with a password, and the export to a zip holding one .aac per table
+    // with rows, and AdmInfo.xml.
     [Fact]
     public void AnAuditFileBecomesAZipOfEncryptedTables()
     {
         string xaf = Path.Combine(Temp, "audit.xaf");
         File.WriteAllText(xaf, Xaf2);
+        string first = Path.Combine(Temp, "first.xaf");
+        File.WriteAllText(first, Xaf2.Replace("<accountDesc>Kas", "<accountDesc>Bank"));
         string export = Path.Combine(Temp, "export");
         Directory.CreateDirectory(export);
         Global.WorkfileFolder = Temp;
@@ -123,6 +126,7 @@ public class WizardTests
             Assert.True(f.SelectPlug((int)plug.dtPlugs.Select("Key = '7'")[0]["Id"]));
             Global.Exportfolder = export;
             Field<Button>(f, "cmdNext").PerformClick();
+            Assert.True(f.SetAuditFile(first));
             Assert.True(f.SetAuditFile(xaf));
             Assert.Equal("Test BV", Field<TextBox>(f, "txtAuditFileCompany").Text);
             Field<Button>(f, "cmdNext").PerformClick();
@@ -139,6 +143,7 @@ public class WizardTests
             string ledger = Decode(zip[plug.dtTables.Select("Key = '1'")[0]["FileNameCSV"] + ".aac"], "geheim");
             Assert.Contains("\"1000\";\"Kas\"", ledger);
             Assert.Contains("\"8000\";\"Omzet\"", ledger);
+            Assert.DoesNotContain("Bank", ledger);
             string customers = Decode(zip[plug.dtTables.Select("Key = '3'")[0]["FileNameCSV"] + ".aac"], "geheim");
             Assert.Contains("\"D100\";\"Klant BV\"", customers);
             f.Close();

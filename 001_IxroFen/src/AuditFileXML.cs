@@ -369,8 +369,9 @@ namespace IxroFen
 			StringReader XMLString = new StringReader(fileString);
 			try
 			{				
-				// Data is read into the existing DataSet. DataIsConverted is not reset here, so
-				// after a second file Conversion would not run again.
+				// A new DataSet for each file, and its data still to be converted by GetRows.
+				DataIsConverted = false;
+				ds = new DataSet();
 				ds.ReadXml(XMLString);
 				XMLString = null; // To improve memory management;
 				SetSoftwareType();
