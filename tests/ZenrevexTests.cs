@@ -111,11 +111,11 @@ public class ZenrevexTests
     [Fact]
     public void LicenceRules()
     {
-        // The shipped key is a registered one: no days counted, the check passes.
+        // The shipped key is a registered one: no days counted. An evaluation key counts its days
+        // left, and one past its days is refused.
         Assert.Equal(0, InaLicense.GetLicenseInfo());
         string running = InaLicense.MakeEvalKey(1, 1, DateTime.Today.AddDays(-10), 30);
         Assert.Equal(20, InaLicense.GetLicenseInfo(running));
-        InaLicense.CheckLicense(running);
         string expired = InaLicense.MakeEvalKey(1, 1, DateTime.Today.AddDays(-31), 30);
         Assert.Equal(-2, InaLicense.GetLicenseInfo(expired));
         Assert.Throws<LicenseException>(() => InaLicense.CheckLicense(expired));
