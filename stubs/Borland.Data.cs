@@ -94,43 +94,10 @@ namespace Borland.Data.Provider
         }
     }
 
-    public class BdpDataReader
+    public class BdpDataReader : OdbcHandOnReader
     {
-        private readonly OdbcDataReader rdr;
-
-        internal BdpDataReader(OdbcDataReader reader)
+        internal BdpDataReader(OdbcDataReader reader) : base(reader, BdpException.From)
         {
-            rdr = reader;
-        }
-
-        public int FieldCount
-        {
-            get { return rdr.FieldCount; }
-        }
-
-        public bool Read()
-        {
-            return OdbcHandOn.Run(() => rdr.Read(), BdpException.From);
-        }
-
-        public string GetName(int i)
-        {
-            return rdr.GetName(i);
-        }
-
-        public bool IsDBNull(int i)
-        {
-            return rdr.IsDBNull(i);
-        }
-
-        public object GetValue(int i)
-        {
-            return OdbcHandOn.Run(() => rdr.GetValue(i), BdpException.From);
-        }
-
-        public void Close()
-        {
-            rdr.Close();
         }
     }
 

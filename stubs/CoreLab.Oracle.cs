@@ -106,48 +106,15 @@ namespace CoreLab.Oracle
         }
     }
 
-    public class OracleDataReader
+    public class OracleDataReader : OdbcHandOnReader
     {
-        private readonly OdbcDataReader rdr;
-
-        internal OracleDataReader(OdbcDataReader reader)
+        internal OracleDataReader(OdbcDataReader reader) : base(reader, OracleException.From)
         {
-            rdr = reader;
         }
 
         public bool HasRows
         {
             get { return rdr.HasRows; }
-        }
-
-        public int FieldCount
-        {
-            get { return rdr.FieldCount; }
-        }
-
-        public bool Read()
-        {
-            return OdbcHandOn.Run(() => rdr.Read(), OracleException.From);
-        }
-
-        public string GetName(int i)
-        {
-            return rdr.GetName(i);
-        }
-
-        public bool IsDBNull(int i)
-        {
-            return rdr.IsDBNull(i);
-        }
-
-        public object GetValue(int i)
-        {
-            return OdbcHandOn.Run(() => rdr.GetValue(i), OracleException.From);
-        }
-
-        public void Close()
-        {
-            rdr.Close();
         }
     }
 

@@ -41,4 +41,50 @@ namespace Stubs
             return Value.IndexOfAny(new[] { ';', '{', '}' }) < 0 && Value.Trim() == Value ? Value : "{" + Value.Replace("}", "}}") + "}";
         }
     }
+
+    /// <summary>
+    /// The reader the three stand-ins hand out: an ODBC reader whose failures come out as the
+    /// stand-in's own exception.
+    /// </summary>
+    public abstract class OdbcHandOnReader
+    {
+        protected readonly OdbcDataReader rdr;
+        private readonly Func<OdbcException, Exception> wrap;
+
+        internal OdbcHandOnReader(OdbcDataReader Reader, Func<OdbcException, Exception> Wrap)
+        {
+            rdr = Reader;
+            wrap = Wrap;
+        }
+
+        public int FieldCount
+        {
+            get { return rdr.FieldCount; }
+        }
+
+        public bool Read()
+        {
+            return OdbcHandOn.Run(() => rdr.Read(), wrap);
+        }
+
+        public string GetName(int i)
+        {
+            return rdr.GetName(i);
+        }
+
+        public bool IsDBNull(int i)
+        {
+            return rdr.IsDBNull(i);
+        }
+
+        public object GetValue(int i)
+        {
+            return OdbcHandOn.Run(() => rdr.GetValue(i), wrap);
+        }
+
+        public void Close()
+        {
+            rdr.Close();
+        }
+    }
 }

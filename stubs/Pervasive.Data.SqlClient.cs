@@ -81,48 +81,15 @@ namespace Pervasive.Data.SqlClient
         }
     }
 
-    public class PsqlDataReader
+    public class PsqlDataReader : OdbcHandOnReader
     {
-        private readonly OdbcDataReader rdr;
-
-        internal PsqlDataReader(OdbcDataReader reader)
+        internal PsqlDataReader(OdbcDataReader reader) : base(reader, PsqlException.From)
         {
-            rdr = reader;
         }
 
         public bool HasRows
         {
             get { return rdr.HasRows; }
-        }
-
-        public int FieldCount
-        {
-            get { return rdr.FieldCount; }
-        }
-
-        public bool Read()
-        {
-            return OdbcHandOn.Run(() => rdr.Read(), PsqlException.From);
-        }
-
-        public string GetName(int i)
-        {
-            return rdr.GetName(i);
-        }
-
-        public bool IsDBNull(int i)
-        {
-            return rdr.IsDBNull(i);
-        }
-
-        public object GetValue(int i)
-        {
-            return OdbcHandOn.Run(() => rdr.GetValue(i), PsqlException.From);
-        }
-
-        public void Close()
-        {
-            rdr.Close();
         }
     }
 
