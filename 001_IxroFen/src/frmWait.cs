@@ -59,7 +59,7 @@ namespace IxroFen
 			this.Name = "frmWait";
 			this.ShowInTaskbar = false;
 			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
-			this.Text = "ClientConnector";
+			this.Text = Application.ProductName;
 			this.TopMost = true;
 			this.ResumeLayout(false);
 		}
