@@ -9,6 +9,7 @@
 //   "DSN=<NAME>;UID=<UserName>;PWD=<Password>".
 // ODBC errors surface as Borland.Data.Common.BdpException, which the caller catches.
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Data.Odbc;
 using Stubs;
@@ -36,15 +37,10 @@ namespace Borland.Data.Provider
         public BdpConnection(string connectionString)
         {
             string dsn = "", uid = "", pwd = "";
-            foreach (string part in connectionString.Split(';'))
+            foreach (KeyValuePair<string, string> key in OdbcHandOn.Keys(connectionString))
             {
-                int eq = part.IndexOf('=');
-                if (eq < 0)
-                {
-                    continue;
-                }
-                string val = part.Substring(eq + 1).Trim();
-                switch (part.Substring(0, eq).Trim().ToUpperInvariant())
+                string val = key.Value;
+                switch (key.Key.ToUpperInvariant())
                 {
                     case "DATABASE":
                         string file = val.Substring(val.LastIndexOfAny(new[] { '\\', '/', ':' }) + 1);

@@ -10,6 +10,7 @@
 //   Open() connects "DSN=<Sid or Server>;UID=<UserId>;PWD=<Password>".
 // ODBC errors surface as OracleException, which the callers catch.
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.Data.Odbc;
@@ -45,15 +46,10 @@ namespace CoreLab.Oracle
             set
             {
                 connectionString = value ?? "";
-                foreach (string part in connectionString.Split(';'))
+                foreach (KeyValuePair<string, string> key in OdbcHandOn.Keys(connectionString))
                 {
-                    int eq = part.IndexOf('=');
-                    if (eq < 0)
-                    {
-                        continue;
-                    }
-                    string val = part.Substring(eq + 1).Trim();
-                    switch (part.Substring(0, eq).Trim().ToLowerInvariant())
+                    string val = key.Value;
+                    switch (key.Key.ToLowerInvariant())
                     {
                         case "server": Server = val; break;
                         case "sid": Sid = val; break;

@@ -1,6 +1,7 @@
 // Part of the ODBC stand-ins (stubs/CoreLab.Oracle.cs, stubs/Pervasive.Data.SqlClient.cs, stubs/Borland.Data.cs):
 // what the three share in handing their calls on to System.Data.Odbc.
 using System;
+using System.Collections.Generic;
 using System.Data.Odbc;
 
 namespace Stubs
@@ -25,6 +26,22 @@ namespace Stubs
         internal static void Run(Action Call, Func<OdbcException, Exception> Wrap)
         {
             Run(() => { Call(); return 0; }, Wrap);
+        }
+
+        /// <summary>
+        /// The key=value pairs of a provider's connection string, trimmed; parts without '=' are
+        /// passed over.
+        /// </summary>
+        internal static IEnumerable<KeyValuePair<string, string>> Keys(string ConnectionString)
+        {
+            foreach (string part in ConnectionString.Split(';'))
+            {
+                int eq = part.IndexOf('=');
+                if (eq >= 0)
+                {
+                    yield return new KeyValuePair<string, string>(part.Substring(0, eq).Trim(), part.Substring(eq + 1).Trim());
+                }
+            }
         }
 
         /// <summary>

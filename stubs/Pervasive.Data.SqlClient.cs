@@ -7,6 +7,7 @@
 //   "DSN=<ServerDSN>;UID=<UID>;PWD=<PWD>".
 // ODBC errors surface as PsqlException, which the caller catches.
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.Data.Odbc;
@@ -31,15 +32,10 @@ namespace Pervasive.Data.SqlClient
         public PsqlConnection(string connectionString)
         {
             string dsn = "", uid = "", pwd = "";
-            foreach (string part in connectionString.Split(';'))
+            foreach (KeyValuePair<string, string> key in OdbcHandOn.Keys(connectionString))
             {
-                int eq = part.IndexOf('=');
-                if (eq < 0)
-                {
-                    continue;
-                }
-                string val = part.Substring(eq + 1).Trim();
-                switch (part.Substring(0, eq).Trim().ToUpperInvariant())
+                string val = key.Value;
+                switch (key.Key.ToUpperInvariant())
                 {
                     case "SERVERDSN": dsn = val; break;
                     case "UID": uid = val; break;
