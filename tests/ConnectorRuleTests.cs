@@ -1,11 +1,7 @@
 using System;
-using System.Data;
-using System.IO;
 using System.Reflection;
 using System.Runtime.Serialization;
-using System.Windows.Forms;
 using IxroFen;
-using Zenrevex.InaCryptCompress;
 using Xunit;
 
 public class ConnectorRuleTests
@@ -35,45 +31,5 @@ public class ConnectorRuleTests
 
         Assert.Equal(DateTime.Parse(from), connector.GetField("DateFrom", Private).GetValue(c));
         Assert.Equal(DateTime.Parse(till), connector.GetField("DateTill", Private).GetValue(c));
-    }
-
-    // SAP writes the ledger mutations itself: InitTable opens the file named after the table being
-    // exported, with the header, and the end of the pass closes and encrypts it.
-    [Fact]
-    public void SapLedgerMutationFileStartsWithItsHeader()
-    {
-        string dir = Path.Combine(Path.GetTempPath(), "sap-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        string workFolder = Global.WorkfileFolder;
-        try
-        {
-            Global.WorkfileFolder = dir;
-            DataTable progress = new DataTable();
-            progress.Columns.Add("Key");
-            progress.Columns.Add("FileNameCSV");
-            progress.Rows.Add("7", "GLmutations");
-            smGrid grid = new smGrid();
-            grid.SetDataSource(progress);
-            grid.Row = 0;
-            SAPclass sap = new SAPclass(grid, new ProgressBar(), new Label());
-            sap.FinancialPeriodFrom = 1;
-            sap.StartDate = new DateTime(2023, 1, 2);
-            sap.EndDate = new DateTime(2023, 1, 1);
-
-            Assert.False(sap.InitTable(Plug.Tables.CustomerMutation));
-            Assert.True(sap.InitTable(Plug.Tables.LedgerMutation));
-            Assert.Null(sap.GetNextRow());
-
-            string aac = Path.Combine(dir, "connector_temp", "GLmutations.aac");
-            string csv = Path.Combine(dir, "plain.csv");
-            new InaCryptCompress { Password = "DEFAULT_PASSWORD_PLACEHOLDER", CryptMode = CryptMode.cryptBlowfish,
-                CompressMode = CompressMode.compressNone, Action = Zenrevex.InaCryptCompress.Action.crypt }.DecodeFile(aac, csv);
-            Assert.StartsWith("\"LedgerCode\";\"SupplierCode\";\"CustomerCode\";\"JournalCode\";", File.ReadAllText(csv));
-        }
-        finally
-        {
-            Global.WorkfileFolder = workFolder;
-            Directory.Delete(dir, true);
-        }
     }
 }

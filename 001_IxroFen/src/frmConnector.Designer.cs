@@ -3,8 +3,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-namespace IxroFen
-{
+namespace IxroFen;
 
 public partial class frmConnector : Form
 {
@@ -1141,5 +1140,4 @@ public partial class frmConnector : Form
 		panel4.ResumeLayout(false);
 		ResumeLayout(false);
 	}
-}
 }

@@ -214,12 +214,12 @@ namespace IxroFen
 		{
 			// Id must parse as an int, or this throws before any setting is changed.
 			Global.PlugId = int.Parse(smgPlugs.GetValue("Id").ToString());
-			// Reset first, so a failed PVersion lookup leaves the version empty instead of the
+			// Reset first, so a failed Pversion lookup leaves the version empty instead of the
 			// previous choice.
 			Global.PlugVersion = "";
 			try
 			{
-				Global.PlugVersion = smgPlugs.GetValue("PVersion").ToString();
+				Global.PlugVersion = smgPlugs.GetValue("Pversion").ToString();
 			}
 			catch{}
 
