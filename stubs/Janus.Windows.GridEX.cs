@@ -429,8 +429,8 @@ namespace Janus.Windows.GridEX
 
 		private void ViewCurrentCellChanged(object sender, EventArgs e)
 		{
-			// Only the user moves the view's current cell; the view's own resets are not a new row.
-			if (filling || !view.Focused) return;
+			// A click or a key makes its row current; filling guards the program's own changes.
+			if (filling) return;
 			int i = view.CurrentCell == null ? -1 : view.CurrentCell.RowIndex;
 			if (i == row || i >= rows.Count) return;
 			row = i;

@@ -116,7 +116,7 @@ public class HostPartsTests
       <journal><jrnID>V</jrnID><desc>Verkoop</desc><jrnTp>S</jrnTp>
         <transaction><nr>1</nr><desc>Factuur 1</desc><periodNumber>3</periodNumber><trDt>2023-03-15</trDt>
           <trLine><nr>1</nr><accID>1300</accID><docRef>F1</docRef><effDate>2023-03-15</effDate><desc>Factuur 1</desc>
-            <amnt>121.50</amnt><amntTp>D</amntTp><custSupID>D100</custSupID></trLine>
+            <amnt>121.50</amnt><amntTp>D</amntTp><custSupID>D100</custSupID><costID>KP1</costID></trLine>
           <trLine><nr>2</nr><accID>8000</accID><docRef>F1</docRef><effDate>2023-03-15</effDate><desc>Omzet</desc>
             <amnt>121.50</amnt><amntTp>C</amntTp></trLine>
         </transaction></journal>
@@ -182,7 +182,7 @@ public class HostPartsTests
             Assert.Equal(new[] { "\"KP1\";\"Kostenplaats 1\"" }, Txt("Costcenter.txt").Skip(1));
             Assert.Equal(new[] { "\"1\";\"Hoog\";\"\";\"1500\";\"1510\"" }, Txt("Vatcode.txt").Skip(1));
             Assert.Equal(new[] {
-                "\"1\";\"\";\"2023\";\"V\";\"1300\";\"03\";\"15-03-2023\";\"1\";\"D100\";\"D100\";\"\";\"F1\";\"15-03-2023\";\"Factuur 1\";\"121,50\";\"121,50\";\"\";\"\";\"\";\"\";\"\";\"\";\"0\";\"\";\"0\";\"0\"",
+                "\"1\";\"\";\"2023\";\"V\";\"1300\";\"03\";\"15-03-2023\";\"1\";\"D100\";\"D100\";\"\";\"F1\";\"15-03-2023\";\"Factuur 1\";\"121,50\";\"121,50\";\"\";\"KP1\";\"\";\"\";\"\";\"\";\"0\";\"\";\"0\";\"0\"",
                 "\"1\";\"\";\"2023\";\"V\";\"8000\";\"03\";\"15-03-2023\";\"2\";\"\";\"\";\"\";\"F1\";\"15-03-2023\";\"Omzet\";\"-121,50\";\"\";\"121,50\";\"\";\"\";\"\";\"\";\"\";\"0\";\"\";\"0\";\"0\"" },
                 Txt("LedgerMutations.txt").Skip(1));
             Assert.Equal(new[] { "\"D100\";\"V\";\"F1\";\"\";\"2023-03-15\";\"2023\";\"03\";\"Factuur 1\";\"\";\"\";\"121,50\";\"0\";\"0\";\"121,50\";\"\"" },
@@ -303,10 +303,9 @@ public class HostPartsTests
                 Export("betcd.txt", "betcond|termijn", "30|30 dagen");
                 Export("btwdc.txt", "code_dc|nummer_dc|btw_nummer", "d|1001|NL001234567B01");
                 Export("debitr.txt", "debnr|naam|Adres1|Postcode|Woonpl|Telnr|Faxnr|Banknr|Pstbanknrd|betcond",
-                    "1001|Klant BV|Straat 1|1234 AB|Utrecht|||||30");
+                    "1001|Klant BV|Straat 1|1234 AB|Utrecht|||||30", "1002|Ander BV|Straat 2|1234 AB|Utrecht|||||");
                 Exported(exd, Plug.Tables.Customer);
-                Dictionary<string, string> customer = Assert.Single(Rows(exd));
-                Assert.Equal(new[] { "Klant BV", "30 dagen", "NL001234567B01" }, new[] { "Name", "TermsOfPayment", "VATnumber" }.Select(c => customer[c]));
+                Assert.Equal(new[] { "Klant BV|30 dagen|NL001234567B01", "Ander BV||" }, Rows(exd).Select(r => r["Name"] + "|" + r["TermsOfPayment"] + "|" + r["VATnumber"]));
 
                 Export("dagbk.txt", "dagbknr|oms25|type_dgbk|reknr", "10|Kas|K|1000", "60|Inkoop|I|1600", "70|Verkoop|V|1300", "90|Memoriaal|M|");
                 Exported(exd, Plug.Tables.Journal);

@@ -103,7 +103,8 @@ public class OdbcPlugTests
             Assert.Empty(t[Plug.Tables.SupplierMutation].Rows);
             Assert.Equal("JAN|Jan Jansen", string.Join("|", t[Plug.Tables.User].Rows[0].ItemArray));
             Assert.Equal("SUPER|17|1|1|1|0|0", string.Join("|", t[Plug.Tables.UserGroupRight].Rows[0].ItemArray));
-            Assert.Equal(new[] { "F1" }, Column(t[Plug.Tables.AccountsReceivable], "InvoiceNumber"));
+            Assert.Equal(new[] { "F1|10-05-2023|09-06-2023" },
+                t[Plug.Tables.AccountsReceivable].Rows.Cast<DataRow>().Select(r => r["InvoiceNumber"] + "|" + r["InvoiceDate"] + "|" + r["DueDate"]));
             Assert.Null(t[Plug.Tables.AccountsPayable]);
             Assert.Equal(new[] { "KP1" }, Column(t[Plug.Tables.CostCenter], "Code"));
             Assert.Empty(env.Messages);
@@ -271,7 +272,7 @@ public class OdbcPlugTests
             Assert.Equal(new[] { "500", "121", "0" }, Column(lm, "CreditAmount"));
             Assert.Equal(new[] { "01-01-2023", "15-03-2023", "15-03-2023" }, Column(lm, "Date"));
             DataRow cm = t[Plug.Tables.CustomerMutation].Rows[0];
-            Assert.Equal("15-03-2023|14-04-2023|16-03-2023|121", cm["InvoiceDate"] + "|" + cm["DueDate"] + "|" + cm["EntryDate"] + "|" + cm["NettAmount"]);
+            Assert.Equal("15-03-2023|14-04-2023|16-03-2023|100", cm["InvoiceDate"] + "|" + cm["DueDate"] + "|" + cm["EntryDate"] + "|" + cm["NettAmount"]);
             DataRow ar = Assert.Single(t[Plug.Tables.AccountsReceivable].Rows.Cast<DataRow>());
             Assert.Equal("F1|15-03-2023|0", ar["InvoiceNumber"] + "|" + ar["InvoiceDate"] + "|" + ar["VATAmount"]);
         }

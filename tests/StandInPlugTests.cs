@@ -167,9 +167,10 @@ public class StandInPlugTests
         }
     }
 
-    // SAP tables by RFC_READ_TABLE, from table files in SAP_TABLE_FOLDER. frmSAP takes the
-    // password, keeps the dimensions (cost center, business area) and excludes parked documents
-    // (BSTAT V). The plug joins its tables, makes journal codes per account type, strips leading
+    // SAP tables by RFC_READ_TABLE, from table files in SAP_TABLE_FOLDER. The server comes from
+    // SAP Logon's saplogon.ini. frmSAP takes the password and keeps the dimensions (cost center,
+    // business area) and the saved exclusions: the default special G/L indicators and parked
+    // documents (BSTAT V). The plug joins its tables, makes journal codes per account type, strips leading
     // zeros, and writes the ledger mutations itself: the GLT0 opening balance as U4A and each
     // BSEG line of the days asked, signed, in the encrypted file of the table being exported.
     [Fact]
@@ -213,24 +214,27 @@ public class StandInPlugTests
                 "1000;0100000001;2023;0000140000;;0001;Request;50.00;S;;0000001000;;;01;EUR;;;F;;;;",
                 "1000;0100000002;2023;0000400000;;0001;Parked;70.00;H;;;;;50;EUR;;;;;;;" });
             Environment.SetEnvironmentVariable("SAP_TABLE_FOLDER", sap);
-            Global.SAPServer = "sap-host";
-            Global.SAPRouterString = "";
+            string saplogon = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "SAP", "Common");
+            Directory.CreateDirectory(saplogon);
+            File.WriteAllLines(Path.Combine(saplogon, "saplogon.ini"), new[] { "[Server]", "Item1=sap-host", "Item2=other", "[Database]", "Item1=00", "[Router]", "Item1=" });
+            Global.SAPServer = "";
+            Global.SAPRouterString = "/H/router";
             Global.SAPClient = "100";
-            Global.SAPSystemNumber = "00";
+            Global.SAPSystemNumber = "";
             Global.SAPLanguage = "EN";
             Global.SAPUserName = "AUDIT";
             Global.SAPStepInterval = 250;
             Global.SAPDocumentRangePrecision = 6;
-            Global.SAPExcludeBSTAT = "";
+            Global.SAPExcludeDefaultUMSKZ = true;
             Global.SAPExcludeUMSKZ = "";
+            Global.SAPExcludeDefaultBSTAT = false;
+            Global.SAPExcludeBSTAT = "V";
             Global.BeginBalansDate = new DateTime(2020, 1, 1);
             Global.FinancialYearFrom = 2023;
             Global.WorkfileFolder = env.Folder;
             env.Answer<frmSAP>(f =>
             {
                 PlugTestEnv.Set(f, "txtPassword", "secret");
-                PlugTestEnv.Find<CheckBox>(f, "chkDefaultFieldStatusGroup").Checked = true;
-                PlugTestEnv.Set(f, "txtBSTAT", "V");
                 PlugTestEnv.Find<Button>(f, "btnOk").PerformClick();
             });
             // The export's progress grid: SAP names its ledger mutation file after the table row.
@@ -244,6 +248,8 @@ public class StandInPlugTests
             grid.Row = 0;
 
             Plug plug = Start(20, 2023, 0, 3, new Plug(new Label(), new Label(), grid, new ProgressBar()));
+            Directory.Delete(saplogon, true);
+            Assert.Equal("sap-host|00|", Global.SAPServer + "|" + Global.SAPSystemNumber + "|" + Global.SAPRouterString);
             plug.SetMutationSelectionCriteria(2023, 2023, 0, 3, new DateTime(2023, 3, 1), new DateTime(2023, 3, 3));
 
             Assert.Equal("1000,Acme BV (Utrecht),1000", Rows(plug.dtAdmins, "AdminNr", "Name", "DbName"));

@@ -70,6 +70,10 @@ public class WizardTests
     <customerSupplier><custSupID>C200</custSupID><type>C</type><companyName>Leverancier BV</companyName></customerSupplier>
   </customersSuppliers>
   <transactions><journal><journalID>V</journalID><description>Verkoop</description><type>V</type>
+    <transaction><transactionID>0</transactionID><description>Januari</description><period>1</period><transactionDate>2006-01-15</transactionDate>
+      <line><recordID>1</recordID><accountID>1000</accountID><description>Januari</description>
+        <debitAmount>10.00</debitAmount><creditAmount>0</creditAmount></line>
+    </transaction>
     <transaction><transactionID>1</transactionID><description>Factuur 1</description><period>3</period><transactionDate>2006-03-15</transactionDate>
       <line><recordID>1</recordID><accountID>1000</accountID><custSupID>D100</custSupID><description>Kas</description>
         <debitAmount>121.50</debitAmount><creditAmount>0</creditAmount></line>
@@ -106,39 +110,50 @@ public class WizardTests
         return File.ReadAllText(file + ".csv");
     }
 
+    // Plug 7 to the check page, with the audit files chosen in turn and a password; the export
+    // goes to a new folder.
+    static Plug ToCheckPage(frmConnector f, string name, params string[] xafs)
+    {
+        Plug plug = Field<Plug>(f, "Plug");
+        Global.WorkfileFolder = Path.Combine(Temp, name);
+        Global.Exportfolder = Directory.CreateDirectory(Path.Combine(Temp, name, "export")).FullName;
+        Assert.True(f.SelectPlug((int)plug.dtPlugs.Select("Key = '7'")[0]["Id"]));
+        Field<Button>(f, "cmdNext").PerformClick();
+        foreach (string xaf in xafs)
+            Assert.True(f.SetAuditFile(xaf));
+        Field<Button>(f, "cmdNext").PerformClick();
+        Field<CheckBox>(f, "chkPassword").Checked = true;
+        Field<TextBox>(f, "txtPassword1").Text = "geheim";
+        Field<TextBox>(f, "txtPassword2").Text = "geheim";
+        return plug;
+    }
+
+    static string AuditFile(string name, string xml)
+    {
+        string xaf = Path.Combine(Temp, name);
+        File.WriteAllText(xaf, xml);
+        return xaf;
+    }
+
     // Plug 7 through the wizard's own steps: the audit file (a file chosen before it leaves
-    // nothing), the check page with a password, and the export to a zip holding one .aac per table
-    // with rows, and AdmInfo.xml.
+    // nothing), the check page with a password and periods 2 to 12, and the export to a zip
+    // holding one .aac per table with rows, and AdmInfo.xml.
     [Fact]
     public void AnAuditFileBecomesAZipOfEncryptedTables()
     {
-        string xaf = Path.Combine(Temp, "audit.xaf");
-        File.WriteAllText(xaf, Xaf2);
-        string first = Path.Combine(Temp, "first.xaf");
-        File.WriteAllText(first, Xaf2.Replace("<accountDesc>Kas", "<accountDesc>Bank"));
-        string export = Path.Combine(Temp, "export");
-        Directory.CreateDirectory(export);
-        Global.WorkfileFolder = Temp;
         using (PlugTestEnv boxes = new PlugTestEnv())
         using (frmConnector f = Start())
         {
-            Plug plug = Field<Plug>(f, "Plug");
-            Assert.True(f.SelectPlug((int)plug.dtPlugs.Select("Key = '7'")[0]["Id"]));
-            Global.Exportfolder = export;
-            Field<Button>(f, "cmdNext").PerformClick();
-            Assert.True(f.SetAuditFile(first));
-            Assert.True(f.SetAuditFile(xaf));
+            Plug plug = ToCheckPage(f, "export", AuditFile("first.xaf", Xaf2.Replace("<accountDesc>Kas", "<accountDesc>Bank")), AuditFile("audit.xaf", Xaf2));
             Assert.Equal("Test BV", Field<TextBox>(f, "txtAuditFileCompany").Text);
-            Field<Button>(f, "cmdNext").PerformClick();
-            Field<CheckBox>(f, "chkPassword").Checked = true;
-            Field<TextBox>(f, "txtPassword1").Text = "geheim";
-            Field<TextBox>(f, "txtPassword2").Text = "geheim";
+            Global.FinancialPeriodFrom = 2;
+            Global.FinancialPeriodTill = 12;
             Field<Button>(f, "cmdNext").PerformClick();
 
             string[] withRows = { "1", "2", "3", "4", "7" };
             List<string> expected = plug.dtTables.Rows.Cast<DataRow>().Where(r => withRows.Contains(r["Key"].ToString()))
                 .Select(r => r["FileNameCSV"] + ".aac").Concat(new[] { "AdmInfo.xml" }).OrderBy(n => n).ToList();
-            Dictionary<string, byte[]> zip = Unzip(Directory.GetFiles(export, "Test BV(*).czq").Single());
+            Dictionary<string, byte[]> zip = Unzip(Directory.GetFiles(Global.Exportfolder, "Test BV(*).czq").Single());
             Assert.Equal(expected, zip.Keys.OrderBy(n => n).ToList());
             string ledger = Decode(zip[plug.dtTables.Select("Key = '1'")[0]["FileNameCSV"] + ".aac"], "geheim");
             Assert.Contains("\"1000\";\"Kas\"", ledger);
@@ -146,6 +161,8 @@ public class WizardTests
             Assert.DoesNotContain("Bank", ledger);
             string customers = Decode(zip[plug.dtTables.Select("Key = '3'")[0]["FileNameCSV"] + ".aac"], "geheim");
             Assert.Contains("\"D100\";\"Klant BV\"", customers);
+            string mutations = Decode(zip[plug.dtTables.Select("Key = '7'")[0]["FileNameCSV"] + ".aac"], "geheim");
+            Assert.Equal(new[] { "Kas", "Omzet" }, mutations.Split('\n').Skip(1).Where(l => l != "").Select(l => l.Contains("Kas") ? "Kas" : l.Contains("Omzet") ? "Omzet" : l));
             f.Close();
         }
     }
@@ -193,17 +210,21 @@ public class WizardTests
         }
     }
 
+    // Cancel during the export stops it at its first row: no table, plain or encrypted, goes into
+    // the zip. After the export Cancel closes the wizard.
     [Fact]
     public void CancelStopsARunningExportAndOtherwiseCloses()
     {
         using (PlugTestEnv boxes = new PlugTestEnv())
         using (frmConnector f = Start())
         {
+            ToCheckPage(f, "cancel", AuditFile("cancel.xaf", Xaf2));
             typeof(frmConnector).GetField("ExportIsRunning", Private).SetValue(f, true);
             Field<Button>(f, "cmdCancel").PerformClick();
             Assert.True(Field<bool>(f, "ExportIsCanceled"));
             Assert.True(f.Visible);
-            typeof(frmConnector).GetField("ExportIsRunning", Private).SetValue(f, false);
+            Field<Button>(f, "cmdNext").PerformClick();
+            Assert.Equal(new[] { "AdmInfo.xml" }, Unzip(Directory.GetFiles(Global.Exportfolder, "*.czq").Single()).Keys);
             Field<Button>(f, "cmdCancel").PerformClick();
             Assert.True(f.IsDisposed);
         }

@@ -2125,6 +2125,9 @@ namespace IxroFen {
 			this.LedgerMutation.DocumentID	= "";
 			this.LedgerMutation.AccountID	= "";
 			this.LedgerMutation.EffectiveDate = "";
+			this.LedgerMutation.CostDesc	= "";
+			this.LedgerMutation.ProductDesc	= "";
+			this.LedgerMutation.ProjectDesc	= "";
 			string	amnt					= "0";
 			string	amntType				= "";
 

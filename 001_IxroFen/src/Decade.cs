@@ -443,14 +443,15 @@ namespace IxroFen
             dr["DueDate"] = Global.DateToConnectorFormat(dr["DueDate"].ToString());
             dr["EntryDate"] = Global.DateToConnectorFormat(dr["EntryDate"].ToString());
 
-            // vat is always zero here, so NettAmount equals TotalAmount; when parsing fails
-            // NettAmount is left unchanged.
+            // NettAmount is TotalAmount less VATAmount; when parsing fails NettAmount is left
+            // unchanged.
             decimal total= new decimal(0);
             decimal vat= new decimal(0);
 
             try
             {
                 total= decimal.Parse(dr["TotalAmount"].ToString());
+                vat= decimal.Parse(dr["VATAmount"].ToString());
 
                 dr["NettAmount"]= total-vat;
             }

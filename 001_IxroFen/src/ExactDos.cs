@@ -160,6 +160,8 @@ namespace IxroFen
 				return null;
 			}
 			DataRow drNew = dtTable.Rows[0];
+			// The one row is reused, so each record starts empty, as a new row does.
+			drNew.ItemArray = dtTable.NewRow().ItemArray;
 			foreach (DataColumn dc in dtTable.Columns)
 			{
 				if (dc.Caption != "")

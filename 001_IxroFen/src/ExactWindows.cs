@@ -166,6 +166,8 @@ namespace IxroFen
 				return null;
 			}
 			DataRow drRow = dtTable.Rows[0];
+			// The one row is reused, so each record starts empty, as a new row does.
+			drRow.ItemArray = dtTable.NewRow().ItemArray;
 			foreach (DataColumn dc in dtTable.Columns)
 			{
 				// A column whose Caption is empty is kept in the output but never filled from the

@@ -356,6 +356,10 @@ namespace IxroFen
 					SetFinancialYearAndPeriod(drRow["InvoiceDate"].ToString());
 					drRow = CorrectSubMutationRow(drRow);
 					break;
+				case Plug.Tables.AccountsReceivable:
+				case Plug.Tables.AccountsPayable:
+					drRow = CorrectOpenAccountRow(drRow);
+					break;
 				}
 			return drRow;
 			}

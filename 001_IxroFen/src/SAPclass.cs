@@ -151,8 +151,8 @@ namespace IxroFen
             dtBaseCM = CreateDataTableCustomerMutation();
             dtBaseSM = CreateDataTableSupplierMutation();
             dtDimensions = CreateDataTableWithDimensions();
-            // The server address is looked up only when none is configured. The lookup method has
-            // an empty body, so an empty server stays empty.
+            // The server address is looked up in SAP Logon's settings only when none is
+            // configured.
             if (Global.SAPServer == "")
             {
                 GetConnectionInfoFromSapLogonIniFile();
@@ -189,9 +189,42 @@ namespace IxroFen
 
         #region Methods for SAP-connector
 
+        /// <summary>
+        /// Takes the first entry of SAP Logon's saplogon.ini (in the user's application data under
+        /// SAP\Common, else in the Windows folder): its server, system number and router string.
+        /// With no file nothing changes.
+        /// </summary>
         private void GetConnectionInfoFromSapLogonIniFile()
         {
-
+            string IniFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "SAP\\Common\\saplogon.ini");
+            if (!File.Exists(IniFile))
+                IniFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Windows), "saplogon.ini");
+            if (!File.Exists(IniFile))
+                return;
+            string Section = "";
+            foreach (string Line in File.ReadAllLines(IniFile, Encoding.Default))
+            {
+                string Text = Line.Trim();
+                int Equals = Text.IndexOf('=');
+                if (Text.StartsWith("["))
+                    Section = Text.Trim('[', ']').ToLower();
+                else if (Equals > 0 && Text.Substring(0, Equals).Trim().ToLower() == "item1")
+                {
+                    string Value = Text.Substring(Equals + 1).Trim();
+                    switch (Section)
+                    {
+                        case "server":
+                            Global.SAPServer = Value;
+                            break;
+                        case "database":
+                            Global.SAPSystemNumber = Value;
+                            break;
+                        case "router":
+                            Global.SAPRouterString = Value;
+                            break;
+                    }
+                }
+            }
         }
 
         /// <summary>

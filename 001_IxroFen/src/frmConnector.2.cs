@@ -242,15 +242,19 @@ namespace IxroFen
 			{
 				Dr = dtTable.Rows[curRow];
 
-				// Cancelling returns without closing sw or encrypting, so the partial CSV stays
-				// open.
+				// Cancelling closes and deletes the partial CSV, so no unencrypted part is zipped.
 				if (ExportIsCanceled)
 				{
+					sw.Close();
+					System.IO.File.Delete(FileName);
 					return;
 				}
 
                 //Correct row before export
 				Dr = this.Plug.CorrectRow(Dr,CurTable);
+				// A filtered-out row that was never accepted leaves the table; the next row takes its index.
+				if (Dr.RowState == DataRowState.Detached)
+					curRow--;
 
                 // Write row to export file
 				if( (Dr.RowState != DataRowState.Deleted) && ( Dr.RowState != DataRowState.Detached) )
@@ -391,6 +395,11 @@ namespace IxroFen
 
 					if (ExportIsCanceled)
 					{
+						if (this.sw != null)
+						{
+							this.sw.Close();
+							System.IO.File.Delete(FileName);
+						}
 						return;
 					}
 

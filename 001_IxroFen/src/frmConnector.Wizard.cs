@@ -210,7 +210,9 @@ namespace IxroFen
 		{
 			this.Plug.GetAdministrations();
 			this.smgAdmin.SetDataSource(this.Plug.dtAdmins);
-			FillFinancialYears(this.cmbFinancialYear, this.Plug.GetFinancialYear());
+			// A connector that knows no year yet (0) gets a list around the current year.
+			int Year = this.Plug.GetFinancialYear();
+			FillFinancialYears(this.cmbFinancialYear, Year > 0 ? Year : DateTime.Now.Year);
 		}
 
 		private static void FillFinancialYears(ComboBox cmb, int Year)
@@ -233,7 +235,8 @@ namespace IxroFen
 		}
 
 		/// <summary>
-		/// Logs on to the chosen administration and takes its number, name and the chosen year.
+		/// Logs on to the chosen administration and takes its number, name and year: the row's own,
+		/// else the one chosen in the combo.
 		/// </summary>
 		private bool LogOnAdministration()
 		{
@@ -247,8 +250,9 @@ namespace IxroFen
 				return false;
 			this.lblAdminNr.Text = this.Plug.dtAdmins.Columns.Contains("AdminNr") ? AdminValue("AdminNr") : AdminValue("dbname");
 			this.lblAdminName.Text = AdminValue("name");
-			if (this.cmbFinancialYear.SelectedItem != null)
-				SetFinancialYear((int)this.cmbFinancialYear.SelectedItem);
+			int FinancialYear;
+			if (int.TryParse(Year, out FinancialYear))
+				SetFinancialYear(FinancialYear);
 			return true;
 		}
 

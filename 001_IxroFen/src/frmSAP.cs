@@ -35,8 +35,13 @@ namespace IxroFen
             chkDownloadSub.Enabled = false;
             chkDownloadSub.Checked = false;
             chkDefaultDimensions.Checked = false;
-            chkDefaultFieldStatusGroup.Checked = false;
-            chkDefaultStatusJournal.Checked = false;
+            // The exclusions open as saved, so OK without changes keeps them.
+            chkDefaultFieldStatusGroup.Checked = Global.SAPExcludeDefaultUMSKZ;
+            chkDefaultStatusJournal.Checked = Global.SAPExcludeDefaultBSTAT;
+            txtUMSKZ.Text = Global.SAPExcludeUMSKZ;
+            txtBSTAT.Text = Global.SAPExcludeBSTAT;
+            txtUMSKZ.Enabled = !chkDefaultFieldStatusGroup.Checked;
+            txtBSTAT.Enabled = !chkDefaultStatusJournal.Checked;
         }
 
         private void btnCancel_Click(object sender, EventArgs e)
