@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Drawing;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -112,6 +113,33 @@ public class WizardTests
 
     // Plug 7 to the check page, with the audit files chosen in turn and a password; the export
     // goes to a new folder.
+    // The administration step: Decade asks for its data source, and as it knows no year before
+    // its period is set, the year list centres on this year, and a click on a row of the grid, which has no
+    // focus, chooses the administration that Next logs on to.
+    [Fact]
+    public void NextLogsOnToTheClickedAdministrationInTheChosenYear()
+    {
+        using (PlugTestEnv env = new PlugTestEnv())
+        using (frmConnector f = Start())
+        {
+            env.AddDataSource("DecadeWizard", "SQLite3", "Database", env.CreateDatabase("decade", "CREATE TABLE CLUS_DEFINITIES(id, Omschrijving)",
+                "INSERT INTO CLUS_DEFINITIES VALUES ('C1','Cluster een'),('C2','Cluster twee')"));
+            Global.DecadeConnectMethod = "1";
+            Global.DecadeDSN = "DecadeWizard";
+            env.Answer<frmOdbcOracle>(d => PlugTestEnv.Click(d, "cmdOK"));
+            Assert.True(f.SelectPlug(PlugTestEnv.PlugId(Field<Plug>(f, "Plug"), 22)));
+            Field<Button>(f, "cmdNext").PerformClick();
+            Assert.Equal(DateTime.Now.Year, Field<ComboBox>(f, "cmbFinancialYear").SelectedItem);
+            DataGridView view = Field<smGrid>(f, "smgAdmin").Controls.OfType<DataGridView>().Single();
+            Rectangle cell = view.GetCellDisplayRectangle(view.CurrentCell.ColumnIndex, 1, false);
+            typeof(Control).GetMethod("OnMouseDown", Private).Invoke(view, new object[] { new MouseEventArgs(MouseButtons.Left, 1, cell.X + 2, cell.Y + 2, 0) });
+            Field<Button>(f, "cmdNext").PerformClick();
+            Assert.Equal("C2|Cluster twee|" + DateTime.Now.Year, Field<Label>(f, "lblAdminNr").Text + "|" + Field<Label>(f, "lblAdminName").Text + "|" + Global.FinancialYearFrom);
+            Assert.Empty(env.Messages);
+            f.Close();
+        }
+    }
+
     static Plug ToCheckPage(frmConnector f, string name, params string[] xafs)
     {
         Plug plug = Field<Plug>(f, "Plug");
