@@ -242,11 +242,9 @@ namespace IxroFen
 			{
 				Dr = dtTable.Rows[curRow];
 
-				// Cancelling closes and deletes the partial CSV, so no unencrypted part is zipped.
 				if (ExportIsCanceled)
 				{
-					sw.Close();
-					System.IO.File.Delete(FileName);
+					DiscardPartialCsv(FileName);
 					return;
 				}
 
@@ -298,6 +296,18 @@ namespace IxroFen
 			#endregion //Encrypt file
         }
 
+
+        /// <summary>
+        /// On cancel: closes and deletes the table's partial CSV, if one was opened, so that no
+        /// unencrypted part goes into the zip.
+        /// </summary>
+        private void DiscardPartialCsv(string FileName)
+        {
+            if (this.sw == null)
+                return;
+            this.sw.Close();
+            System.IO.File.Delete(FileName);
+        }
 
         // Export for new plugs
 
@@ -395,11 +405,7 @@ namespace IxroFen
 
 					if (ExportIsCanceled)
 					{
-						if (this.sw != null)
-						{
-							this.sw.Close();
-							System.IO.File.Delete(FileName);
-						}
+						DiscardPartialCsv(FileName);
 						return;
 					}
 
