@@ -111,11 +111,9 @@ public class WizardTests
         return File.ReadAllText(file + ".csv");
     }
 
-    // Plug 7 to the check page, with the audit files chosen in turn and a password; the export
-    // goes to a new folder.
     // The administration step: Decade asks for its data source, and as it knows no year before
-    // its period is set, the year list centres on this year, and a click on a row of the grid, which has no
-    // focus, chooses the administration that Next logs on to.
+    // its period is set, the year list centres on this year; a click on a row of the grid, which
+    // has no focus, chooses the administration that Next logs on to.
     [Fact]
     public void NextLogsOnToTheClickedAdministrationInTheChosenYear()
     {
@@ -140,6 +138,8 @@ public class WizardTests
         }
     }
 
+    // Plug 7 to the check page, with the audit files chosen in turn and a password; the export
+    // goes to a new folder.
     static Plug ToCheckPage(frmConnector f, string name, params string[] xafs)
     {
         Plug plug = Field<Plug>(f, "Plug");
