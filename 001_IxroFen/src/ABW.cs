@@ -132,9 +132,9 @@ namespace IxroFen
 				return null;
 			}
 
-			// With a manual choice, the server and database come from the INI file; if that cannot
+			// Without a manual choice, the server and database come from the INI file; if that cannot
 			// be read, the entered values stay.
-			if(ManualSelectedDatabase)
+			if(!ManualSelectedDatabase)
 			{
 				GetServerAndDatabaseName();
 			}
