@@ -56,11 +56,11 @@ namespace IxroFen {
                 SetServerNames();
 
             }
-            // These run after the registry lookup, so the caller's server and configuration values
-            // replace what SetServerNames filled in.
+            // These run after the registry lookup, so the caller's saved server and database replace
+            // what SetServerNames filled in; empty ones leave it.
             txtLoginName.Text = _UserName;
-            SelectedDbServer.Text = _ObjectServer;
-            SelectedDbName.Text = _Configuration;
+            if (_ObjectServer != null && _ObjectServer != "") SelectedDbServer.Text = _ObjectServer;
+            if (_Configuration != null && _Configuration != "") SelectedDbName.Text = _Configuration;
             // Moves the shared button panel, replacing the position set in InitializeComponent.
             panel1.Location = new Point(0, 144);
             txtPassword.Select();
@@ -72,8 +72,9 @@ namespace IxroFen {
         /// </summary>
         private void SetServerNames() {
             RegistryKey rkSubKeyInfo = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Agresso\AGRESSO 5.5\Data Sources\" + cmbConfiguration.Text);
-            SelectedDbServer.Text = rkSubKeyInfo.GetValue("DbDataSource").ToString();
-            SelectedDbName.Text = rkSubKeyInfo.GetValue("DbName").ToString();
+            if (rkSubKeyInfo == null) return;
+            SelectedDbServer.Text = rkSubKeyInfo.GetValue("DbDataSource", "").ToString();
+            SelectedDbName.Text = rkSubKeyInfo.GetValue("DbName", "").ToString();
         }
 
         /// <summary>
