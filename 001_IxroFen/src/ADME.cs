@@ -365,10 +365,10 @@ namespace IxroFen
             // to parse it into 2003
             //
             int iYearOld = int.Parse(ADMEFinancialYear.Substring(0, 2));
-            // A leading pair above 80 is read as 19xx and one below 19 as 20xx. For example, "98"
-            // gives 1998 and "03" gives 2003. A four-digit "2004" starts with "20", falls in
-            // neither range and stays 2004.
-            if ((iYearOld > 80) || (iYearOld < 19))
+            // A leading pair above 80 is read as 19xx and any other two-digit year as 20xx. For
+            // example, "98" gives 1998, "03" gives 2003 and "26" gives 2026. A four-digit "2004"
+            // starts with "20", falls in neither range and stays 2004.
+            if ((iYearOld > 80) || (iYearOld < 19) || (FinancialYear < 100))
             {
                 if (iYearOld > 80)
                 {
