@@ -342,9 +342,11 @@ namespace IxroFen
             }
             catch (Exception e)
             {
-                // A read error is only shown; processing carries on with the reader's current
-                // state.
+                // A read error is shown, the reader is closed and the end of the rows is
+                // reported.
                 Global.MsgBox("10049", e.Message);
+                CloseTable();
+                return null;
             }
             if (dtTable == null)
             {
