@@ -103,6 +103,10 @@ namespace IxroFen
                 
                     Query = "SELECT * FROM afasknunit";
                     DataTable dtUnit = SQLselect(conSQL, Query);
+                    if (dtUnit == null)
+                    {
+                        continue;
+                    }
                     foreach (DataRow u in dtUnit.Rows)
                     {
                         DataRow dr = dtAdm.NewRow();
