@@ -276,8 +276,10 @@ namespace IxroFen
 			}
 			catch(Exception e)
 			{
-				// A read error only shows a message; the row is still filled from the reader.
+				// A read error shows a message and ends the row loop.
 				Global.MsgBox("10049", e.Message);
+				CloseTable();
+				return null;
 			}
 
 
