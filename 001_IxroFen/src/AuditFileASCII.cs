@@ -82,6 +82,7 @@ namespace IxroFen
             catch
             {
                 Global.MsgBox("10075");
+                AuditFileName = "";
                 return false;
             }
 
