@@ -228,7 +228,9 @@ namespace IxroFen {
 
 			reader			= new StreamReader(xmlFileName);
 
-			// Anything before "<?xml" (for example stray text or a decoded byte-order mark) is
+			// The StreamReader already skips a byte-order mark, so a decoded mark is not counted.
+			if (indexxml > 0 && head[0] == '\uFEFF') indexxml--;
+			// Anything before "<?xml" (for example stray text) is
 			// consumed here. The XML reader then sees the declaration as the very first content,
 			// as XML requires.
 			if (indexxml > 0) {
@@ -294,14 +296,15 @@ namespace IxroFen {
 			}
 
 			if (indexHeader !=-1) {
+				indexHeader		= xmlfile.ToLower().IndexOf(" <header");
 				int n			= indexHeader;
 				// Walks back over the spaces in front of the header tag so the removal starts at
 				// the first of them. For example, 4 spaces before "<header" are all cut.
 				while (xmlfile.Substring(n-1, 1) == " ") {
 					n--;
 				}
-				// The index comes from the first block, while xmlfile may already be shorter after
-				// the blank-line pass above.
+				// The index is taken again from xmlfile, which may already be shorter after the
+				// blank-line pass above.
 				strTemp = xmlfile.Substring(0, n) + xmlfile.Substring(indexHeader, xmlfile.Length - indexHeader);
 				xmlfile = strTemp;
 			}
@@ -1825,8 +1828,15 @@ namespace IxroFen {
 					
 			CorrectAuditFile.CorrectSubLedgerMutation30(this.CustomerMutation);
 
-			// SbType is not set in this method. Only the correction class or an earlier value can
-			// give it "D" or "C", and other values are not written.
+			if (this.obSubLedgerType.ToUpper() == "CU") {
+				this.CustomerMutation.SbType		= "D";
+			}
+			if (this.obSubLedgerType.ToUpper() == "SU") {
+				this.CustomerMutation.SbType		= "C";
+			}
+
+			// "CU" maps to customer and "SU" to supplier. Lines whose SbType is not "D" or "C"
+			// are not written.
 			switch (this.CustomerMutation.SbType) {
 				  
 				case "D" :
@@ -2831,6 +2841,8 @@ namespace IxroFen {
            // DoReadAddress30
            //***********************************************
 		private void DoReadAddress30(string elementName) {
+
+			if (Reader.IsEmptyElement)	return; 
 
 			while (Reader.Read()) {
 
