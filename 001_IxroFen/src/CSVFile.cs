@@ -105,7 +105,10 @@ namespace IxroFen
 
 			string []aFields = aLine.Split(';');
 
-			for (int i = aFields.GetLowerBound(0) ; i < aFields.GetUpperBound(0) ; i++)
+			for (int i = 0 ; i < dtTable.Columns.Count ; i++)
+				drRow[i] = DBNull.Value;
+
+			for (int i = aFields.GetLowerBound(0) ; i < aFields.GetUpperBound(0) && i < dtTable.Columns.Count ; i++)
 			{
 
 				string aField = RemoveQuotes(aFields[i]);
