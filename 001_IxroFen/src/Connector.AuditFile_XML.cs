@@ -105,6 +105,7 @@ namespace IxroFen
 
       try
       {
+        if (oCon != null) oCon.Close();
         // Data Source is a folder, not a file. Each CSV file in it becomes a table, and the query
         // names that table by its file name.
         ConnectionString = "Provider=Microsoft.Jet.OLEDB.4.0;" +
@@ -436,6 +437,7 @@ namespace IxroFen
 
       try
       {
+        if (oCon != null) oCon.Close();
         ConnectionString = "Provider=Microsoft.Jet.OLEDB.4.0;" +
                                            "Data Source=" + Global.ApplicationDataFolderTemp + ";" +
                                            "Extended Properties='text;FMT=Delimited;" +
