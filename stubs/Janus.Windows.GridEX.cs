@@ -334,9 +334,11 @@ namespace Janus.Windows.GridEX
 		}
 
 		/// <summary>The value of the current row for the column with this key; with no such column, the bound field of that name.</summary>
+		/// <summary>The current row's value in this column, or null when there is no current row.</summary>
 		public object GetValue(string columnKey)
 		{
-			DataRow r = CurrentDataRow ?? throw new InvalidOperationException("The grid has no current row.");
+			DataRow r = CurrentDataRow;
+			if (r == null) return null;
 			GridEXColumn c = rootTable == null ? null : rootTable.Columns[columnKey];
 			return c != null ? CellValue(r, c) : r[columnKey];
 		}
@@ -453,6 +455,13 @@ namespace Janus.Windows.GridEX
 			if (c != null && c.ActAsSelector && c.Selectable) SetChecked(rows[e.RowIndex], !IsChecked(rows[e.RowIndex]));
 		}
 
+		internal void ClearSort()
+		{
+			if (data == null) return;
+			data.Sort = data.Table.DefaultView.Sort;
+			FillRows();
+		}
+
 		private void ViewColumnHeaderMouseClick(object sender, DataGridViewCellMouseEventArgs e)
 		{
 			GridEXColumn c = ColumnAt(e.ColumnIndex);
@@ -468,10 +477,11 @@ namespace Janus.Windows.GridEX
 	/// <summary>The grid's table: its columns and its filter.</summary>
 	public class GridEXTable
 	{
-		public GridEXTable() { Columns = new GridEXColumnCollection(this); }
+		public GridEXTable() { Columns = new GridEXColumnCollection(this); SortKeys = new GridEXSortKeyCollection(this); }
 
 		public string DataMember { get; set; }
 		public GridEXColumnCollection Columns { get; private set; }
+		public GridEXSortKeyCollection SortKeys { get; private set; }
 		internal GridEX Grid { get; set; }
 		internal GridEXFilterCondition Filter { get; private set; }
 
@@ -485,6 +495,19 @@ namespace Janus.Windows.GridEX
 		{
 			Filter = null;
 			if (Grid != null) Grid.FillRows();
+		}
+	}
+
+	/// <summary>The sort the user chose with a header click; Clear puts back the bound table's order.</summary>
+	public class GridEXSortKeyCollection
+	{
+		private readonly GridEXTable table;
+
+		internal GridEXSortKeyCollection(GridEXTable table) { this.table = table; }
+
+		public void Clear()
+		{
+			if (table.Grid != null) table.Grid.ClearSort();
 		}
 	}
 

@@ -327,7 +327,9 @@ public class frmSelectDSN : System.Windows.Forms.Form
 
   private void cmdOK_Click(object sender, System.EventArgs e)
   {
-    SelectedDSN = smgDSN.GetValue("Name").ToString();
+    object oName = smgDSN.GetValue("Name");
+    if (oName == null) return;
+    SelectedDSN = oName.ToString();
     // cmdOK has no DialogResult set in the designer, so it is set here.
     DialogResult = DialogResult.OK;
     Close();
@@ -562,9 +564,10 @@ public class frmSelectExportTables : System.Windows.Forms.Form
       Global.MsgBox("10042");
       return;
     }
-    // The filter is removed so RowCount covers every table and grid row f lines up with dtTables
+    // The filter and any sort are removed so RowCount covers every table and grid row f lines up with dtTables
     // row f again. Hidden tables get their current check state written back unchanged.
     smgTable.RootTable.RemoveFilter();
+    smgTable.RootTable.SortKeys.Clear();
     // Map settings back to datatable
     for(int f = 0; f < smgTable.RowCount; f++)
     {
