@@ -25,12 +25,12 @@ namespace IxroFen
             //For Adp
             string Period = LedgerMutation.Period.ToString();
             // A period such as "20.07" has a dot in the third position; only then the two
-            // characters after the dot are kept. A period of length four (e.g. "20.7") throws in
-            // Substring(3, 2).
+            // characters after the dot are kept. A period of length four (e.g. "20.7") keeps the
+            // single character after the dot.
             if ((Period.Length > 3) && (Period.Substring(2, 1) == "."))
             {
                 // Example: "20.07" becomes "07".
-                LedgerMutation.Period = Period.Substring(3, 2);
+                LedgerMutation.Period = Period.Substring(3, System.Math.Min(2, Period.Length - 3));
             }
 
             // The base correction runs after the period is shortened, so it sees the two-character
