@@ -17,8 +17,8 @@ namespace IxroFen
 		public override void CorrectLedger(GeneralLedger GeneralLedger)
 		{
 			// The first character of the trimmed, lower-cased type decides; an empty or blank type
-			// throws in Substring.
-			switch (GeneralLedger.AccountType.ToString().Trim().ToLower().Substring(0, 1))
+			// falls to the default.
+			switch (GeneralLedger.AccountType.ToString().Trim().ToLower().PadRight(1).Substring(0, 1))
 			{   
 				//Set Account type 1 for Balance Sheet and 2 for Profit and Loss
 				case "b":
