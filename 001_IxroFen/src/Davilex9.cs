@@ -100,6 +100,7 @@ namespace IxroFen
             DataTable dtAdmins = SQLselect(SQLQuery);
 
             int FoundAdmins=0;
+            dtTable = null;
             foreach (DataRow row in dtAdmins.Rows)
             {
                 // A database counts as an administration only when it contains the object
@@ -128,9 +129,11 @@ namespace IxroFen
                         row.Delete();
                     } else {
                         SQLQuery = "SELECT name AS DBname, Description AS Name FROM Administration";
-                        // Each qualifying database overwrites dtTable, so the returned table holds
-                        // the Administration rows of the last qualifying database only.
-                        dtTable = SQLselectDesc(SQLQuery);
+                        // The Administration rows of every qualifying database are collected in
+                        // dtTable.
+                        DataTable dtDesc = SQLselectDesc(SQLQuery);
+                        if (dtTable == null) dtTable = dtDesc;
+                        else if (dtDesc != null) dtTable.Merge(dtDesc);
                     }
                 }
 			}
@@ -492,9 +495,9 @@ namespace IxroFen
             else
             {
                 dr["CreditAmount"] = dr["Amount"];
-                // Dots are replaced by commas before parsing, so the parse relies on a culture
-                // that uses a comma as the decimal separator.
-                dr["Amount"]=((decimal)(-1)*decimal.Parse(dr["Amount"].ToString().Replace(".", ",")));
+                // Commas are replaced by dots before parsing with the invariant culture, so the
+                // parse does not depend on the current culture's decimal separator.
+                dr["Amount"]=((decimal)(-1)*decimal.Parse(dr["Amount"].ToString().Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture));
             }
 
             return dr;
