@@ -132,7 +132,7 @@ namespace IxroFen
         ~ExactDOSandWindows()
         {
 
-            DeleteTemporaryFiles();
+            try { DeleteTemporaryFiles(); } catch { }
             KillProcess(procPE);
 
         }
@@ -875,9 +875,10 @@ namespace IxroFen
 
             try
             {
-                // These parses use the current culture, not nfi. On failure NettAmount falls back
+                // TotalAmount is parsed with nfi; VATamount is stored by the row in the current
+                // culture and parsed with it. On failure NettAmount falls back
                 // to TotalAmount.
-                dr["NettAmount"] = Decimal.Parse(dr["TotalAmount"].ToString()) - Decimal.Parse(dr["VATamount"].ToString());
+                dr["NettAmount"] = Decimal.Parse(dr["TotalAmount"].ToString(), nfi) - Decimal.Parse(dr["VATamount"].ToString());
             }
             catch { dr["NettAmount"] = dr["TotalAmount"]; }
             return dr;
@@ -895,7 +896,7 @@ namespace IxroFen
 
             try
             {
-                dr["NettAmount"] = Decimal.Parse(dr["TotalAmount"].ToString()) - Decimal.Parse(dr["VATamount"].ToString());
+                dr["NettAmount"] = Decimal.Parse(dr["TotalAmount"].ToString(), nfi) - Decimal.Parse(dr["VATamount"].ToString());
             }
             catch { dr["NettAmount"] = dr["TotalAmount"]; }
             return dr;
@@ -1030,9 +1031,9 @@ namespace IxroFen
             decimal dVATamount = new decimal(0);
             try
             {
-                // The parse uses the current culture. An unparsable amount stays 0 and is skipped,
+                // The parse uses nfi. An unparsable amount stays 0 and is skipped,
                 // like a real zero.
-                dVATamount = new decimal(-1) * (decimal.Parse(drLedgerMutation["VATamount"].ToString()));
+                dVATamount = new decimal(-1) * (decimal.Parse(drLedgerMutation["VATamount"].ToString(), nfi));
             }
             catch { }
             if (dVATamount == 0) { return; }
