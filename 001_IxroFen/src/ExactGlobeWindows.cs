@@ -197,7 +197,11 @@ namespace IxroFen
 																		"WHERE name not in ('master','tempdb','model','msdb','pubs','northwind') " +
 																		"AND name not like 'EfW_%'";
 			DataTable dtAdministration = SQLselect(conDbServer, strSql);
-			// SQLselect returns null on a SqlException, which would throw here.
+			// SQLselect returns null on a SqlException, which counts as "not found".
+			if (dtAdministration == null)
+			{
+				return "";
+			}
 			foreach (DataRow drAdmin in dtAdministration.Rows)
 			{
 				string strDbName = drAdmin["DbName"].ToString();
@@ -304,7 +308,11 @@ namespace IxroFen
 					// stays "0". It is put into queries through [language].
 					string strSql = "SELECT MIN(LongValue)-1 FROM Settings WHERE SettingGroup='language' AND SettingName='deflang'";
 					SqlCommand oCmd = new SqlCommand(strSql, conSQL);
-					Language = oCmd.ExecuteScalar().ToString();
+					object objLanguage = oCmd.ExecuteScalar();
+					if (objLanguage != null && objLanguage != DBNull.Value)
+					{
+						Language = objLanguage.ToString();
+					}
 				}
 				catch 
 				{
