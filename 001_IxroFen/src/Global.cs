@@ -118,6 +118,7 @@ namespace IxroFen
 			try { dsSettings.Tables[0].Columns.Add("ExactGlobe2000DBPwd"); } catch {}
 			try { dsSettings.Tables[0].Columns.Add("ExactGlobe2000DBUid"); } catch {}
 			try { dsSettings.Tables[0].Columns.Add("FolderAFASProfit"); } catch {}
+			try { dsSettings.Tables[0].Columns.Add("FolderImuis"); } catch {}
 			try { dsSettings.Tables[0].Columns.Add("NavisionSQLserver"); } catch {}
 			try { dsSettings.Tables[0].Columns.Add("NavisionSQLdatabase"); } catch {}
 			try { dsSettings.Tables[0].Columns.Add("NavisionSQLuser"); } catch {}
