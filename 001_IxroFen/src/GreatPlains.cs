@@ -104,6 +104,11 @@ namespace IxroFen
                 Global.MsgBox("10188", e.Message);
                 return false;
             }
+            catch (InvalidOperationException e)
+            {
+                Global.MsgBox("10188", e.Message);
+                return false;
+            }
             return (con.State == ConnectionState.Open);
         }
 
