@@ -2049,6 +2049,14 @@ namespace IxroFen
 			return result;
 		}
 		/// <summary>
+		/// True for an amount that parses to a value other than zero; empty text counts as zero.
+		/// </summary>
+		static public bool IsNonZero(object value)
+		{
+			decimal d;
+			return decimal.TryParse(value.ToString().Trim(), out d) && d != 0;
+		}
+		/// <summary>
 		/// Input that parses is rewritten as dd-MM-yyyy, using the current culture for parsing.
 		/// Text that does not parse is returned unchanged.
 		/// </summary>

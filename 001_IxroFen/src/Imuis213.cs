@@ -134,7 +134,7 @@ namespace IxroFen
                     }
                     if (line.ToUpper().StartsWith("VERSION="))
                     {
-                        string version = line.Substring(8, 5).Trim();
+                        string version = line.Substring(8, Math.Min(5, line.Length - 8)).Trim();
                         // The version comparison is done on strings, so "2.1.5" and "3.5" sort
                         // after "2.1.4" and select the "IB" file extension.
                         int cresult = version.CompareTo("2.1.4");
@@ -146,7 +146,7 @@ namespace IxroFen
                         // Other versions get only a warning, and reading continues.
                         if (version != "2.1.3" && version != "2.1.5")
                         {
-                            if (version.Substring(0, 3) != "3.5")
+                            if (!version.StartsWith("3.5"))
                             {
                                 Global.MsgBox("10173", "2.1.3/2.1.5/3.5", version);
                             }
@@ -468,12 +468,12 @@ namespace IxroFen
         {
             int RowCount = 2; //At least two rows are needed for the two legs of the entry
             int i = 0;
-            // Only the exact text "0" counts as zero. Any other text, such as "0.00", adds a row.
-            if (dr["VATAmount"].ToString().Trim() != "0")
+            // Empty values and values that parse to zero, such as "0.00", add no row.
+            if (Global.IsNonZero(dr["VATAmount"]))
             {
                 RowCount += 1; //Add an additional row for the VAT entry
             }
-            if (dr["AmountKb"].ToString().Trim() != "0")
+            if (Global.IsNonZero(dr["AmountKb"]))
             {
                 RowCount += 1; //Add an additional row for the Kb entry
             }
@@ -544,7 +544,7 @@ namespace IxroFen
 
 
             //Add VAT entry
-            if (dr["VATamount"].ToString().Trim() != "0")
+            if (Global.IsNonZero(dr["VATamount"]))
             {
                 i++;
                 rows[i] = dr.Table.NewRow();
@@ -572,7 +572,7 @@ namespace IxroFen
 
 
             //Add Kb entry
-            if (dr["AmountKb"].ToString().Trim() != "0")
+            if (Global.IsNonZero(dr["AmountKb"]))
             {
                 i++;
                 rows[i] = dr.Table.NewRow();
@@ -627,9 +627,15 @@ namespace IxroFen
         private void SetLedgerNumbers()
         {
             string SQLtxt = "SELECT REKKB FROM BASFINXU";
-            // int.Parse throws when the query fails or returns no value, because ExecuteScalar
-            // then returns null.
-            LedgerCodeKb = int.Parse(ExecuteScalar(SQLtxt));
+            // The query runs on the administration connection. If it fails or returns no value,
+            // LedgerCodeKb is left at 0.
+            LedgerCodeKb = 0;
+            try
+            {
+                object value = new BdpCommand(SQLtxt, conBdp).ExecuteScalar();
+                if (value != null) int.TryParse(value.ToString(), out LedgerCodeKb);
+            }
+            catch (BdpException) { }
         }
 
         private string ConvertAmount(string Bedrag)
