@@ -679,6 +679,12 @@ namespace IxroFen
                 || this.CurrentTable == Plug.Tables.UserGroupUser
 	            || this.CurrentTable == Plug.Tables.UserGroupRight)
             {
+                if (conSqlMain == null)
+                {
+                    U4_SqlConnector sqlCon = new U4_SqlConnector();
+                    sqlCon.AllowManualLogin = true;
+                    conSqlMain = sqlCon.OpenConnection(Global.Imuis213Server, MainDatabase, "master", "");
+                }
                 return conSqlMain;
             }
             else
