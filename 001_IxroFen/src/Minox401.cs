@@ -76,7 +76,7 @@ namespace IxroFen
 					// since an open handle would make File.Delete fail.
 					GC.Collect();
 					System.Threading.Thread.Sleep(1000);
-					File.Delete(this.DataFolder + sFolder + "\\Filelist.cfg");
+					File.Delete(this.DataFolder + "\\Filelist.cfg");
 				}
 				catch(Exception exc)
 				{
@@ -610,6 +610,8 @@ namespace IxroFen
 			dr["NettAmount"] = this.ConvertAmount(dr["NettAmount"].ToString());
 			dr["VATAmount"] = this.ConvertAmount(dr["VATAmount"].ToString());
 			dr["TotalAmount"] = this.ConvertAmount(dr["TotalAmount"].ToString());
+			dr["DebitAmount"] = this.ConvertAmount(dr["DebitAmount"].ToString());
+			dr["CreditAmount"] = this.ConvertAmount(dr["CreditAmount"].ToString());
 			// NettAmount and TotalAmount are overwritten with debit minus credit, replacing the
 			// converted values set just above.
 			dr["NettAmount"] = decimal.Parse(dr["DebitAmount"].ToString().Trim()) - decimal.Parse(dr["CreditAmount"].ToString().Trim());
