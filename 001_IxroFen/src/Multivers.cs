@@ -490,7 +490,7 @@ namespace IxroFen
             // The VAT sign is flipped for any non-zero CreditAmount. For example, VATamount 21
             // with CreditAmount 100 becomes -21. An empty CreditAmount makes decimal.Parse throw.
             decimal VATAmount = decimal.Parse(dr["CreditAmount"].ToString(),NumberStyles.Float);
-            if (VATAmount != 0)
+            if (VATAmount != 0 && dr["VATamount"].ToString() != "")
                 dr["VATamount"] = decimal.Parse(dr["VATamount"].ToString()) * -1;
 
             dr["Date"] = Global.DateToConnectorFormat(dr["Date"].ToString());
