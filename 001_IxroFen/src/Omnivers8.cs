@@ -125,7 +125,8 @@ namespace IxroFen
             // table, and CorrectRow later uses CurrentTable to choose how rows are corrected.
             CurrentTable        =   Table;
             CloseTable();
-            LogOnToOmniversDatabase();
+            if (!LogOnToOmniversDatabase())
+                return false;
 
             // "!=" is rewritten to "<>" so shared query texts use the standard SQL not-equal
             // operator.
@@ -267,7 +268,11 @@ namespace IxroFen
             // Later calls continue reading from that same reader.
             if (rdr == null)
             {
-                LogOnToOmniversDatabase();
+                if (!LogOnToOmniversDatabase())
+                {
+                    CloseTable();
+                    return null;
+                }
                 OdbcCommand dbcmdData   =   new OdbcCommand(CurrentSQL, con);
                 dbcmdData.CommandTimeout =   0;
                 rdr                 =   dbcmdData.ExecuteReader();
@@ -288,9 +293,10 @@ namespace IxroFen
             }
             catch (Exception e)
             {
-                // After a read error the message is shown and processing continues with whatever
-                // the reader holds.
+                // After a read error the message is shown and reading ends as if no rows remain.
                 Global.MsgBox("10049", new string[]{e.Message});
+                CloseTable();
+                return null;
             }
             DataRow                     dr = dtTable.Rows[0];
             // Fields are copied by position into the reused row. Each field is reset to DBNull
