@@ -336,7 +336,7 @@ namespace IxroFen
 			}
 			try
 			{
-				// A read error is only shown; the previous row's values are then returned again.
+				// A read error is shown and then ends the read like the end of the rows.
 				if (!rdr.Read())
 				{
 					CloseTable();
@@ -346,6 +346,8 @@ namespace IxroFen
 			catch(System.Exception exc)
 			{
 				Global.MsgBox("10049", exc.Message);
+				CloseTable();
+				return null;
 			}
 
 			// Columns are taken from the reader's field names on the first row, so CorrectRow
