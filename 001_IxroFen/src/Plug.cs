@@ -252,6 +252,7 @@ namespace IxroFen
 			// afterwards.
 			Global.PlugId = Id;
 			string strKeyXML = "";
+			bool found = false;
 			foreach (DataRow dr in dtPlugs.Rows)
 			{
 				if (Id == (int)dr["Id"])
@@ -260,6 +261,7 @@ namespace IxroFen
                     // still casts, and it then falls to the default case of the switch below.
                     _CurrentPlug = (Plugs)System.Int16.Parse(dr["Key"].ToString());
 					strKeyXML = dr["XMLdefinition"].ToString();
+					found = true;
 					
                     dsn = dr["DSN"].ToString();
                     uid = dr["UID"].ToString();
@@ -298,6 +300,12 @@ namespace IxroFen
 
 					break;
 				}
+			}
+
+			if (!found)
+			{
+				_CurrentPlug = 0;
+				return false;
 			}
 
 			// With CreateClass false, only the Global details and the connection settings are
