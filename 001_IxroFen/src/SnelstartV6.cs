@@ -425,16 +425,17 @@ namespace IxroFen
 		{
 			// The period counts months from the month of DateFrom; with DateFrom in April, a July
 			// date gives period 4 and a February date gives -1 + 12 = 11 in the previous year.
-			int Per = DateTime.Parse(dr[DateColumn].ToString()).Month - DateFrom.Month + 1;
+			DateTime RowDate = DateTime.Parse(dr[DateColumn].ToString());
+			int Per = RowDate.Month - DateFrom.Month + 1;
 			if (Per < 1)
 			{
 				Per += 12;
-				// The year comes from DateFrom, not from the row's own date.
-				dr["FinancialYear"] = DateFrom.Year-1;
+				// The year comes from the row's own date.
+				dr["FinancialYear"] = RowDate.Year-1;
 			}
 			else
 			{
-				dr["FinancialYear"] = DateFrom.Year;
+				dr["FinancialYear"] = RowDate.Year;
 			}
 			dr["FinancialPeriod"] = Per;
 			return dr;
