@@ -49,6 +49,10 @@ namespace IxroFen
 			{
 				Global.SnelStartV7accfolderData=AdminFolder;
 			}
+			if (AdminFolder=="")
+			{
+				AdminFolder=Global.SnelStartV7accfolderData;
+			}
 
 			// determine folder for mdw
 			if (Global.SnelStartV7accfolder == "")
@@ -238,6 +242,8 @@ namespace IxroFen
 			catch (Exception e)
 			{
 				Global.MsgBox("10049", e.Message);
+				CloseTable();
+				return null;
 			}
 
 			if (dtTable==null)
