@@ -254,9 +254,10 @@ namespace IxroFen
             }
             catch (Exception ex)
             {
-                // A read error is only shown; execution continues and converts whatever the reader
-                // currently holds.
+                // A read error is shown, then the table is closed and no row is returned.
                 Global.MsgBox("10049", new string[] { ex.Message });
+                CloseTable();
+                return null;
             }
 
             // Create new table
