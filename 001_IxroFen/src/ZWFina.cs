@@ -77,7 +77,7 @@ namespace IxroFen
                 string filename = fullfilename.Substring(fullfilename.LastIndexOf("\\") + 1);
                 // Name is the file name up to ".mdb"; the file name is the text after the last
                 // backslash.
-                string name = filename.Substring(0, filename.IndexOf(".mdb"));
+                string name = filename.Substring(0, filename.IndexOf(".mdb", StringComparison.OrdinalIgnoreCase));
 
                 DataRow dr = dtAdministration.NewRow();
                 dr["name"] = name;
@@ -121,13 +121,12 @@ namespace IxroFen
 
         private void SetFinancialYear()
         {
-            // Uses the highest active book year; with none, the result is DBNull and Int32.Parse
-            // throws.
+            // Uses the highest active book year; with none, the result is DBNull.
             string query = "SELECT MAX(pin1_boekjaar) FROM Boekjaar WHERE pin1_aktiefjn='J'";
             object resultset = ExecuteScalar(query);
 
-            // Only null from a failed query keeps the default of the current calendar year.
-            if (resultset != null)
+            // Null from a failed query or DBNull keeps the default of the current calendar year.
+            if (resultset != null && resultset != DBNull.Value)
                 FinancialYear = Int32.Parse(resultset.ToString());
         }
 
