@@ -679,6 +679,14 @@ namespace IxroFen
 		public System.Collections.Hashtable htSuppliers = new Hashtable();
 		public bool Auditfileversion30 = false;
 
+		internal static decimal ParseCommaDecimal(string value)
+		{
+			System.Globalization.NumberFormatInfo nfi = new System.Globalization.NumberFormatInfo();
+			nfi.NumberDecimalSeparator = ",";
+			nfi.NumberGroupSeparator = ".";
+			return decimal.Parse(value, nfi);
+		}
+
 		/// <summary>
 		/// The lookup uses the trimmed code. It returns that code when it is a customer key and an
 		/// empty string otherwise.
@@ -813,7 +821,7 @@ namespace IxroFen
 				LedgerMutation.DebitAmount = LedgerMutation.DebitAmount.ToString().Replace(".",",");
 				try
 				{
-					dDebitAmount = decimal.Parse(LedgerMutation.DebitAmount);
+					dDebitAmount = ParseCommaDecimal(LedgerMutation.DebitAmount);
 				}
 				catch
 				{
@@ -825,7 +833,7 @@ namespace IxroFen
 				LedgerMutation.CreditAmount = LedgerMutation.CreditAmount.ToString().Replace(".",",");
 				try
 				{
-					dCreditAmount = decimal.Parse(LedgerMutation.CreditAmount);
+					dCreditAmount = ParseCommaDecimal(LedgerMutation.CreditAmount);
 				}
 				catch
 				{
@@ -866,14 +874,14 @@ namespace IxroFen
 			{
 				CustomerMutation.SbType = "C";
 			}
-			// Dots are swapped for commas before parsing, so decimal.Parse only reads the fraction
-			// correctly under a culture that uses a comma as decimal separator. An unparsable
+			// Dots are swapped for commas before parsing, and the amount is read with a comma as
+			// decimal separator whatever the culture. An unparsable
 			// amount becomes 0.
 			CustomerMutation.Amount = CustomerMutation.Amount.ToString().Replace(".",",");
 			decimal dAmount = 0;
 			try
 			{
-				dAmount = decimal.Parse(CustomerMutation.Amount);
+				dAmount = ParseCommaDecimal(CustomerMutation.Amount);
 			}
 			catch
 			{
