@@ -512,15 +512,23 @@ public class frmOdbcOracle : frmForm
           }
         catch (System.Data.Odbc.OdbcException err)
           {
-            // Only OdbcException is caught here. The wait cursor is reset before the message box
-            // appears.
+            // OdbcException and ArgumentException are caught here. The wait cursor is reset before
+            // the message box appears.
+            Cursor = Cursors.Default;
+            Global.MsgBox("10040", Global.PlugName, constr, err.Message);
+            return false;
+          }
+        catch (System.ArgumentException err)
+          {
             Cursor = Cursors.Default;
             Global.MsgBox("10040", Global.PlugName, constr, err.Message);
             return false;
           }
         Cursor = Cursors.Default;
         // The result is true only when Open left the connection in the Open state.
-        return orcon.State == System.Data.ConnectionState.Open;
+        bool isOpen = orcon.State == System.Data.ConnectionState.Open;
+        orcon.Dispose();
+        return isOpen;
       }
     /// <summary>
     /// This handler is wired to CheckedChanged on all three buttons, so it also fires for the
