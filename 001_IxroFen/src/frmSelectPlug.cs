@@ -198,9 +198,9 @@ namespace IxroFen
 
 			Global.TranslateControls(this);
 
-			for (int i = 0; i < dtPlugs.Rows.Count; i++)
+			for (int i = 0; i < dtPlugs.DefaultView.Count; i++)
 			{
-				System.Data.DataRow dtr = dtPlugs.Rows[i];
+				System.Data.DataRowView dtr = dtPlugs.DefaultView[i];
 				if (dtr["Id"].ToString() == Global.PlugId.ToString())
 				{
 					smgPlugs.Row = i;
