@@ -376,8 +376,10 @@ namespace IxroFen
 			}
 			catch(Exception e)
 			{
-				// As in the other connector, the row is still filled after a read error.
+				// As in the other connector, a read error is shown and ends the rows.
 				Global.MsgBox("10049", e.Message);
+				CloseTable();
+				return null;
 			}
 
 

@@ -230,6 +230,8 @@ namespace IxroFen
 			catch(Exception ex)
 			{
 				Global.MsgBox("10049", ex.Message);
+				CloseTable();
+				return null;
 			}
 
 			if (dtTable==null)

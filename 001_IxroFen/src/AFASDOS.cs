@@ -499,6 +499,8 @@ namespace IxroFen
 			catch(Exception ex)
 			{
 				Global.MsgBox("10049", ex.Message);
+				CloseTable();
+				return null;
 			}
 
 			// First get new table

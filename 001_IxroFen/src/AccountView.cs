@@ -222,6 +222,8 @@ namespace IxroFen
 			catch(System.Exception exc)
 			{
 				Global.MsgBox("10049", exc.Message);
+				CloseTable();
+				return null;
 			}
 
 			if (dtTable==null)

@@ -314,6 +314,8 @@ namespace IxroFen
             catch (Exception e)
             {
 						    Global.MsgBox("10049", e.Message);
+                CloseTable();
+                return null;
             }
 
             // The same single DataRow is reused for every call. If the previous call marked it

@@ -365,6 +365,8 @@ namespace IxroFen
 			{
 
 				Global.MsgBox("10049", ex.Message);
+				CloseTable();
+				return null;
 
 			}
 

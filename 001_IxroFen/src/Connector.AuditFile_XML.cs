@@ -295,6 +295,8 @@ namespace IxroFen
       catch (Exception Ex)
       {
         Global.MsgBox("10049", Ex.Message);
+        CloseTable();
+        return null;
       }
 
       // A single DataRow is reused for every call, and its values are overwritten each time. A
@@ -606,6 +608,8 @@ namespace IxroFen
       catch (Exception Ex)
       {
         Global.MsgBox("10049", Ex.Message);
+        CloseTable();
+        return null;
       }
 
       dtTable.AcceptChanges();

@@ -277,6 +277,8 @@ namespace IxroFen
             catch(Exception sex)
             {
                 Global.MsgBox("10049",sex.Message);
+                CloseTable();
+                return null;
             }
             
             if(this.dtTable == null)

@@ -188,6 +188,8 @@ namespace IxroFen
 			catch (Exception e)
 			{
 				Global.MsgBox("10049",new string[]{e.Message});
+				CloseTable();
+				return null;
 			}
 			if (dtTable == null)
 			{

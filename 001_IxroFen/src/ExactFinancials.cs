@@ -285,9 +285,10 @@ namespace IxroFen
 			}
 			catch (Exception e)
 			{
-				// A read error is shown and the method then carries on with the current reader
-				// position.
+				// A read error is shown and then ends the read like the end of the rows.
 				Global.MsgBox("10049", e.Message);
+				CloseTable();
+				return null;
 			}
 
 			if (dtTable == null)

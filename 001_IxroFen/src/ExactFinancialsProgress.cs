@@ -293,8 +293,10 @@ namespace IxroFen
 			}
 			catch (Exception e)
 			{
-				// The error is only reported; processing then continues with the current reader.
+				// The error is reported, and the read then ends like the end of the rows.
 				Global.MsgBox("10049", e.Message);
+				CloseTable();
+				return null;
 			}
 
 			if (dtTable == null)

@@ -432,14 +432,15 @@ namespace IxroFen {
             }
             //lees volgende regel
             try {
-                // If Read throws, the error is only shown and the method carries on, filling the
-                // row from the reader's current state.
+                // If Read throws, the error is shown and the method ends as at the last row.
                 if (!rdr.Read()) {
                     CloseTable();
                     return null;
                 }
             } catch (Exception e) {
                 Global.MsgBox("10049", e.Message); //Er is iets fout gegaan bij het verwerken
+                CloseTable();
+                return null;
             }
             //vul datatable met kolomnamen
             if (dtTable == null) {

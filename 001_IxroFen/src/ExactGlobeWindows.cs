@@ -430,6 +430,8 @@ namespace IxroFen
 			catch (Exception err)
 			{
 				Global.MsgBox("10049", new string[] { err.Message });
+				CloseTable();
+				return null;
 			}
 			// Columns come from the first row's field names and are kept until CloseTable.
 			if (dtTable == null)

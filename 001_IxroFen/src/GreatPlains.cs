@@ -213,6 +213,8 @@ namespace IxroFen
             catch (Exception e)
             {
                 Global.MsgBox("10049", e.Message);
+                CloseTable();
+                return null;
             }
 
             // Columns are added without a type, so they are string columns, and each value is

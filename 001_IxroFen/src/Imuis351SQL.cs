@@ -249,8 +249,7 @@ namespace IxroFen
 
             try
             {
-                // A read error is shown and then processing goes on using the reader's current
-                // state.
+                // A read error is shown and then ends the rows, as the end of the data does.
                 if (!rdr.Read())
                     {
                         CloseTable();
@@ -260,6 +259,8 @@ namespace IxroFen
             catch (Exception err)
             {
                 Global.MsgBox("10049", err.Message);
+                CloseTable();
+                return null;
             }
             
             if (dtTable == null)

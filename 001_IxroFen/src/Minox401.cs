@@ -374,6 +374,8 @@ namespace IxroFen
 			catch (Exception e)
 			{
 				Global.MsgBox("10049", e.Message);
+				CloseTable();
+				return null;
 			}
 
 			// Columns are built once per query from the reader's field names, in query order.

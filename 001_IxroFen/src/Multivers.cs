@@ -385,9 +385,11 @@ namespace IxroFen
             }
             catch (System.Exception e)
             {
-                // A read error is shown to the user, and execution then continues with the
-                // reader's current state.
+                // A read error is shown to the user, and the read then ends like the end of the
+                // rows.
                 Global.MsgBox("10049",e.Message);
+                CloseTable();
+                return null;
             }
 
             if (dtTable == null)

@@ -262,8 +262,7 @@ namespace IxroFen
 			
 			try
 				{
-				// If Read throws, the message is shown and the row is still filled from the
-				// reader's current state.
+				// If Read throws, the message is shown and no row is returned.
 				if (!rdr.Read())
 					{
 					CloseTable();
@@ -273,6 +272,8 @@ namespace IxroFen
 			catch (System.Exception ex)
 				{
 				Global.MsgBox("10049", ex.Message);
+				CloseTable();
+				return null;
 				}
 			if (dtTable == null) 
 				{

@@ -241,8 +241,7 @@ namespace IxroFen
 			}
 			try
 			{
-				// If Read throws, only a message is shown, and the row below is filled from the
-				// reader in whatever state it is in.
+				// If Read throws, a message is shown and no row is returned.
 				if(!rdr.Read())
 				{
 					CloseTable();
@@ -252,6 +251,8 @@ namespace IxroFen
 			catch(Exception ex)
 			{
 				Global.MsgBox("10049", new string[] {ex.Message});	//Fout bij het uitlezen van de regels. , Error reading a row
+				CloseTable();
+				return null;
 			}
 			if(dtTable==null)
 			{

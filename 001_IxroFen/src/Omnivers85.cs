@@ -276,6 +276,8 @@ namespace IxroFen
 				catch (System.Exception ex) 
 				{
 						Global.MsgBox("10049", ex.Message);
+						CloseTable();
+						return null;
 				}
 
 				// add row in DataTable

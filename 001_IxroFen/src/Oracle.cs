@@ -311,6 +311,8 @@ namespace IxroFen
 			catch(System.Exception exc)
 			{
 				Global.MsgBox("10049", exc.Message);
+				CloseTable();
+				return null;
 			}
 			
 			if (dtTable==null)

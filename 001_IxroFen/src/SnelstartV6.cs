@@ -281,6 +281,8 @@ namespace IxroFen
 			catch (Exception e)
 			{
 				Global.MsgBox("10049", e.Message);
+				CloseTable();
+				return null;
 			}
 
 			if (dtTable==null)

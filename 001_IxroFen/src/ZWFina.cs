@@ -225,6 +225,8 @@ namespace IxroFen
             catch (Exception ex)
             {
                 Global.MsgBox("10049", new string[] { ex.Message });
+                CloseTable();
+                return null;
             }
 
             // Create new table
