@@ -27,8 +27,8 @@ namespace IxroFen
 		
 		public override void CorrectLedger(GeneralLedger GeneralLedger)
 		{
-			// Substring(0,1) throws on an empty type, so AccountType must not be blank here.
-			switch(GeneralLedger.AccountType.ToString().Trim().ToLower().Substring(0,1))
+			// An empty type is padded to one character and falls to the default.
+			switch(GeneralLedger.AccountType.ToString().Trim().ToLower().PadRight(1).Substring(0,1))
 			{
 				case "b":
 					GeneralLedger.AccountType = "1";

@@ -16,8 +16,8 @@ namespace IxroFen
         public override void CorrectLedger(GeneralLedger GeneralLedger)
         {
             // Only the first character of the trimmed, lower-cased type is tested, so "B", "
-            // balans" and "b..." all become "1"; an empty or all-blank type throws in Substring.
-            switch (GeneralLedger.AccountType.ToString().Trim().ToLower().Substring(0, 1))
+            // balans" and "b..." all become "1"; an empty or all-blank type falls to the default.
+            switch (GeneralLedger.AccountType.ToString().Trim().ToLower().PadRight(1).Substring(0, 1))
             {
                 case "b":
                     // Account type 1 marks a balance sheet account.

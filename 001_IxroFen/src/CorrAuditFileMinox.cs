@@ -28,8 +28,8 @@ namespace IxroFen
 		
 		public override void CorrectLedger(GeneralLedger GeneralLedger)
 		{
-			// Substring(0,1) throws on an empty type. A "b" start gives 1, else 2.
-			switch(GeneralLedger.AccountType.ToString().Trim().ToLower().Substring(0,1))
+			// An empty type is padded to one character. A "b" start gives 1, else 2.
+			switch(GeneralLedger.AccountType.ToString().Trim().ToLower().PadRight(1).Substring(0,1))
 			{
 				case "b":
 					GeneralLedger.AccountType = "1";

@@ -16,9 +16,9 @@ namespace IxroFen
 		/// <param name="GeneralLedger"></param>
 		public override void CorrectLedger(GeneralLedger GeneralLedger)
 		{
-			// First character of the trimmed, lower-cased type; an empty or blank type throws in
-			// Substring.
-			switch (GeneralLedger.AccountType.ToString().Trim().ToLower().Substring(0, 1))
+			// First character of the trimmed, lower-cased type; an empty or blank type falls to the
+			// default.
+			switch (GeneralLedger.AccountType.ToString().Trim().ToLower().PadRight(1).Substring(0, 1))
 			{   
 				//Set Account type 1 for Balance Sheet and 2 for Profit and Loss
 				case "b":	//Balans
