@@ -96,6 +96,10 @@ namespace IxroFen
 				conSQL.ChangeDatabase(dr["DbName"].ToString());
 				select="SELECT * FROM afasknunit";
 				DataTable dt=SQLselect(conSQL,select);
+				if (dt == null)
+				{
+					continue;
+				}
 				foreach (DataRow dr1 in dt.Rows)
 				{
 					DataRow dr2=dtAdm.NewRow();
