@@ -1901,7 +1901,7 @@ namespace IxroFen
 								// The same dot-to-comma swap as in MkNumeric is applied here. A
 								// VAT amount that cannot be parsed is skipped, so the total only
 								// includes lines that parsed.
-								TempVatAmount=TempVatAmount + decimal.Parse(VatLine["VatAmount"].ToString().Replace(".",","));
+								TempVatAmount=TempVatAmount + CorrAuditFile.ParseCommaDecimal(VatLine["VatAmount"].ToString().Replace(".",","));
 							}
 							catch{}
 						}
@@ -1919,10 +1919,9 @@ namespace IxroFen
 			decimal Temp=0;
 			try
 			{
-				// The dot is swapped for a comma before parsing, so this assumes the current
-				// culture uses a comma as the decimal separator. Text that cannot be parsed yields
-				// 0.
-				Temp = decimal.Parse(bedrag.ToString().Replace(".",","));
+				// The dot is swapped for a comma, which is read as the decimal separator whatever
+				// the culture. Text that cannot be parsed yields 0.
+				Temp = CorrAuditFile.ParseCommaDecimal(bedrag.ToString().Replace(".",","));
 			}
 			catch{}
 			return Temp;

@@ -2306,9 +2306,9 @@ namespace IxroFen {
 									parseString											= "0";
 									this.LedgerMutation.bCorrectedVatAmount				= true;
 								}
-								// The dot is turned into a comma before parsing. This assumes a
-								// current culture whose decimal separator is the comma.
-								vatAmount												= decimal.Parse(parseString.ToString().Replace(".",","));
+								// The dot is turned into a comma, which is read as the decimal
+								// separator whatever the culture.
+								vatAmount												= CorrAuditFile.ParseCommaDecimal(parseString.ToString().Replace(".",","));
 							}
 							catch {
 							}
@@ -2359,7 +2359,7 @@ namespace IxroFen {
 									currency								= "0";
 									this.LedgerMutation.bCorrectedCurrencyDebitAmount = true;
 								}
-								cAmnt										= decimal.Parse(currency.ToString().Replace(".",","));
+								cAmnt										= CorrAuditFile.ParseCommaDecimal(currency.ToString().Replace(".",","));
 							}
 							catch {
 							}
@@ -2373,7 +2373,7 @@ namespace IxroFen {
 									currency								= "0";
 									this.LedgerMutation.bCorrectedCurrencyCreditAmount = true;
 								}
-								cAmnt										= decimal.Parse(currency.ToString().Replace(".",","));
+								cAmnt										= CorrAuditFile.ParseCommaDecimal(currency.ToString().Replace(".",","));
 							}
 							catch {
 							}
@@ -2662,7 +2662,7 @@ namespace IxroFen {
 									if (!TestAmount(parseString)) {
 										parseString								= "0";
 									}
-									vatAmount									= decimal.Parse(parseString.ToString().Replace(".",","));
+									vatAmount									= CorrAuditFile.ParseCommaDecimal(parseString.ToString().Replace(".",","));
 								}
 								catch {
 								}
@@ -3233,7 +3233,7 @@ namespace IxroFen {
 									parseString									= "0";
 									this.LedgerMutation.bCorrectedVatAmount		= true;
 								}
-								vatAmount									= decimal.Parse(parseString.ToString().Replace(".",","));
+								vatAmount									= CorrAuditFile.ParseCommaDecimal(parseString.ToString().Replace(".",","));
 							}
 							catch {
 							}
@@ -3275,7 +3275,7 @@ namespace IxroFen {
 									currency								= "0";
 									this.LedgerMutation.bCorrectedCurrencyDebitAmount = true;
 								}
-								cAmnt										= decimal.Parse(currency.ToString().Replace(".",","));
+								cAmnt										= CorrAuditFile.ParseCommaDecimal(currency.ToString().Replace(".",","));
 							}
 							catch {
 							}
@@ -3289,7 +3289,7 @@ namespace IxroFen {
 									currency								= "0";
 									this.LedgerMutation.bCorrectedCurrencyCreditAmount = true;
 								}
-								cAmnt										= decimal.Parse(currency.ToString().Replace(".",","));
+								cAmnt										= CorrAuditFile.ParseCommaDecimal(currency.ToString().Replace(".",","));
 							}
 							catch {
 							}
