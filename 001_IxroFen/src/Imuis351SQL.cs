@@ -647,9 +647,15 @@ namespace IxroFen
         private void SetLedgerNumbers()
         {
             string query = "SELECT REKKB FROM BASFINXU";
-        	// Throws when the query fails or returns null, since int.Parse gets null or
-        	// non-numeric text.
-        	LedgerCodeKb = int.Parse(ExecuteScalar(query));
+            // The query runs on the administration connection. If it fails or returns no value,
+            // LedgerCodeKb is left at 0.
+            LedgerCodeKb = 0;
+            try
+            {
+                object value = new SqlCommand(query, conSql).ExecuteScalar();
+                if (value != null) int.TryParse(value.ToString(), out LedgerCodeKb);
+            }
+            catch (System.Data.SqlClient.SqlException) { }
         }
          
         #endregion
