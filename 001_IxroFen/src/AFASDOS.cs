@@ -784,7 +784,7 @@ namespace IxroFen
 			// Two rows (original without VAT, contra) are always returned for a ledger mutation,
 			// three when a VAT amount is present.
 			DataRow[] dr2 = new DataRow[2];
-			if(dr["VATamount"].ToString().Trim() != "0")
+			if(Global.IsNonZero(dr["VATamount"]))
 			{
 				dr2 = new DataRow[3];
 			}
@@ -829,7 +829,7 @@ namespace IxroFen
 			dr.Table.Rows.Add(dr2[1]);
 
 			// dit is geen denkbeeldige regel, als er een vat bedrag is, dan komt hier een aanvullende regel bij
-			if(dr["VATamount"].ToString().Trim() != "0")
+			if(Global.IsNonZero(dr["VATamount"]))
 			{
 				dr2[2] = dr.Table.NewRow();
 				dr2[2].ItemArray = dr.ItemArray;

@@ -456,15 +456,15 @@ namespace IxroFen
             int i = 0;
 
             nRows = 2;
-            // A VAT row is added only when the amount text is not "0" and the VAT code maps to a
-            // ledger other than "0". Text "0.00" counts as non-zero here.
-            if (dr["VATAmount"].ToString().Trim() != "0"
+            // A VAT row is added only when the amount is not zero and the VAT code maps to a
+            // ledger other than "0".
+            if (Global.IsNonZero(dr["VATAmount"])
                  && htVATcodes[dr["VATCode"].ToString().Trim()] != null
                  && htVATcodes[dr["VATCode"].ToString().Trim()].ToString() != "0")
             {
                 nRows += 1; // also add extra row for vatamount
             }
-            if (dr["AmountKb"].ToString().Trim() != "0")
+            if (Global.IsNonZero(dr["AmountKb"]))
             {
                 nRows += 1; // also add extra row for amountkb
             }
@@ -550,7 +550,7 @@ namespace IxroFen
             dr.Table.Rows.Add(arrRow[i]);
 
             // Same condition as in the sizing step above; keep the two in step.
-            if (dr["VATamount"].ToString().Trim() != "0"
+            if (Global.IsNonZero(dr["VATamount"])
                 && htVATcodes[dr["VATCode"].ToString().Trim()] != null
                 && htVATcodes[dr["VATCode"].ToString().Trim()].ToString() != "0")
             {
@@ -583,7 +583,7 @@ namespace IxroFen
                 dr.Table.Rows.Add(arrRow[i]);
             }
             
-            if (dr["AmountKb"].ToString().Trim() != "0")
+            if (Global.IsNonZero(dr["AmountKb"]))
             {
                 i += 1; // add extra row for amountkb
                 arrRow[i] = dr.Table.NewRow();
