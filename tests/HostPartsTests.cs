@@ -188,6 +188,16 @@ public class HostPartsTests
             Assert.Equal(new[] { "\"D100\";\"V\";\"F1\";\"\";\"2023-03-15\";\"2023\";\"03\";\"Factuur 1\";\"\";\"\";\"121,50\";\"0\";\"0\";\"121,50\";\"\"" },
                 Txt("CustomerMutation.txt").Skip(1));
             Assert.Single(Txt("SupplierMutation.txt"));
+
+            // A byte-order mark before the declaration, as many exporters write one, changes
+            // nothing. The header starts its line, so the file is read as given, not rewritten.
+            string[] mutations = Txt("LedgerMutations.txt");
+            using (PlugTestEnv boxes = new PlugTestEnv())
+            {
+                Parse("\uFEFF" + Xaf3.Replace("\n  <header>", "\n<header>"), 1, 12);
+                Assert.Equal(mutations, Txt("LedgerMutations.txt"));
+                Assert.Empty(boxes.Messages);
+            }
         });
     }
 
