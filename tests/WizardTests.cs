@@ -176,9 +176,22 @@ public class WizardTests
             Assert.Equal("Test BV", Field<TextBox>(f, "txtAuditFileCompany").Text);
             Global.FinancialPeriodFrom = 2;
             Global.FinancialPeriodTill = 12;
+            // The journals are left out in the tables dialog, its list sorted by a header click.
+            boxes.Answer<frmSelectExportTables>(d =>
+            {
+                smGrid grid = PlugTestEnv.Find<smGrid>(d, "smgTable");
+                DataGridView view = grid.Controls.OfType<DataGridView>().Single();
+                typeof(DataGridView).GetMethod("OnColumnHeaderMouseClick", Private).Invoke(view, new object[] { new DataGridViewCellMouseEventArgs(1, -1, 0, 0, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)) });
+                string journals = plug.dtTables.Select("Key = '4'")[0]["Name"].ToString();
+                for (int i = 0; i < grid.RowCount; i++)
+                    if (grid.GetRow(i).Cells["Name"].Value.ToString() == journals)
+                        grid.GetRow(i).IsChecked = false;
+                PlugTestEnv.Click(d, "cmdOK");
+            });
+            Field<Button>(f, "cmdSelectExportTables").PerformClick();
             Field<Button>(f, "cmdNext").PerformClick();
 
-            string[] withRows = { "1", "2", "3", "4", "7" };
+            string[] withRows = { "1", "2", "3", "7" };
             List<string> expected = plug.dtTables.Rows.Cast<DataRow>().Where(r => withRows.Contains(r["Key"].ToString()))
                 .Select(r => r["FileNameCSV"] + ".aac").Concat(new[] { "AdmInfo.xml" }).OrderBy(n => n).ToList();
             Dictionary<string, byte[]> zip = Unzip(Directory.GetFiles(Global.Exportfolder, "Test BV(*).czq").Single());
