@@ -106,7 +106,7 @@ namespace IxroFen {
                 string registryKeyS = "SOFTWARE\\EXACT\\Exact for Windows\\4.0\\Connection";
                 Global.LogFileWrite("  Uitlezen Exact Connection in registry '" + registryKeyS + "'");
                 RegistryKey registryKey = Registry.CurrentUser.OpenSubKey(registryKeyS);
-                Global.ExactGlobe2000DBServer = (string)registryKey.GetValue("Server").ToString();
+                Global.ExactGlobe2000DBServer = registryKey.GetValue("Server").ToString();
                 registryKey.Close();
             } catch {
             }
@@ -125,7 +125,7 @@ namespace IxroFen {
                 string registryKeyS = "SOFTWARE\\EXACT\\Exact for Windows\\4.0\\Paths";
                 Global.LogFileWrite("  Uitlezen Exact Binaries Folder in registry '" + registryKeyS + "'");
                 RegistryKey registryKey = Registry.LocalMachine.OpenSubKey(registryKeyS);
-                WupdateFolder = (string)registryKey.GetValue("Binaries").ToString();
+                WupdateFolder = registryKey.GetValue("Binaries").ToString();
                 registryKey.Close();
                 if (System.IO.File.Exists(WupdateFolder + "\\WUPDATE.INI")) {
                     Global.LogFileWrite("  - Gevonden Exact Binaries Folder :'" + WupdateFolder + "'");
