@@ -1,5 +1,5 @@
 // Stand-in for AxaptaCOMConnector (the COM business connector to an Axapta 3 object server), written from
-// its caller in 001_IxroFen (Axapta3.cs). The object server is a host and is not rebuilt: this plain
+// its caller in IxroFen (Axapta3.cs). The object server is a host and is not rebuilt: this plain
 // stand-in lets the caller's code run. Logon2 succeeds; every statement finds no records (Found stays
 // false), so the plug's code runs to an empty result. Statements before a logon fail as they would.
 using System;

@@ -1,5 +1,5 @@
 // Stand-in for the Borland Data Provider (namespaces Borland.Data.Provider and Borland.Data.Common), written
-// from its caller in 001_IxroFen (Imuis213.cs). It hands every call on to System.Data.Odbc; the SQL is
+// from its caller in IxroFen (Imuis213.cs). It hands every call on to System.Data.Odbc; the SQL is
 // passed on as written.
 //
 // Connection mapping: Imuis213.cs builds "Provider=interbase;Assembly=..;Database=<server>:<folder>\adm\

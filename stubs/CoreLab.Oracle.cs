@@ -1,5 +1,5 @@
 // Stand-in for CoreLab.Oracle (the dotConnect ADO.NET provider for Oracle), written from its callers in
-// 001_IxroFen (Oracle.cs; CorrAuditFileSnelStart.cs only imports the namespace). It hands every call on to
+// IxroFen (Oracle.cs; CorrAuditFileSnelStart.cs only imports the namespace). It hands every call on to
 // System.Data.Odbc; the SQL is passed on as the caller wrote it.
 //
 // Connection mapping (Oracle.cs builds the connection either way):

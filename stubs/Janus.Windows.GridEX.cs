@@ -1,5 +1,5 @@
 // Stand-in for the Janus GridEX grid control (namespace Janus.Windows.GridEX), an outside library that no
-// package registry serves. Written from its callers in 001_IxroFen (smGrid, frmConnector, frmSelectDSN,
+// package registry serves. Written from its callers in IxroFen (smGrid, frmConnector, frmSelectDSN,
 // frmSelectExportTables, frmSelectPlug and the connectors' progress calls), with only the members they use.
 // It shows a bound DataTable in a WinForms DataGridView; filtering, the checked rows and the current row are
 // kept here, over the table's rows in the order of the table's DefaultView sort.

@@ -1,5 +1,5 @@
 // Stand-in for MinimumDifference.Extensions (its Helper.LocalizeForm), written from its caller in
-// 001_IxroFen (frmSAP.cs). It applies the form resources of the given type, for the current UI culture,
+// IxroFen (frmSAP.cs). It applies the form resources of the given type, for the current UI culture,
 // to the form ("$this") and to each of its controls by Name, recursively, through ComponentResourceManager.
 using System;
 using System.ComponentModel;

@@ -1,5 +1,5 @@
 // Stand-in for Pervasive.Data.SqlClient (the Pervasive PSQL ADO.NET provider), written from its caller in
-// 001_IxroFen (Abacus.cs). It hands every call on to System.Data.Odbc; the SQL is passed on as written.
+// IxroFen (Abacus.cs). It hands every call on to System.Data.Odbc; the SQL is passed on as written.
 //
 // Connection mapping: Abacus.cs builds "ServerName=<server>;ServerDSN=<dsn>;UID=<user>;PWD=<password>;"
 // (keys may be surrounded by blanks and line breaks). ServerDSN names the ODBC data source, UID and PWD

@@ -1,4 +1,4 @@
-// Stand-in for the SAP .NET Connector (namespace SAP.Connector), written from its callers in 001_IxroFen
+// Stand-in for the SAP .NET Connector (namespace SAP.Connector), written from its callers in IxroFen
 // (SAPProxyRFC_READ_TABLE.cs, TAB512.cs, SAPclass.cs). The SAP system is a host and is not rebuilt: this
 // is a plain stand-in that serves the one function the program calls, RFC_READ_TABLE, from CSV files.
 //

@@ -1,5 +1,5 @@
 // Stand-in for the Xceed Zip library (namespaces Xceed.Zip, Xceed.FileSystem and Xceed.Compression), an
-// outside library that no package registry serves. Written from its caller 001_IxroFen/src/ZipLib.cs, with
+// outside library that no package registry serves. Written from its caller IxroFen/src/ZipLib.cs, with
 // only the members it uses. Copying a disk file into a ZipArchive writes it as a deflated entry, named by
 // the file's name, with System.IO.Compression, and reports the bytes copied through the events' ByteProgression.
 using System;
