@@ -679,12 +679,13 @@ namespace IxroFen
 		public System.Collections.Hashtable htSuppliers = new Hashtable();
 		public bool Auditfileversion30 = false;
 
+		// A comma decimal and a dot between thousands, whatever the culture; made once, as the
+		// parser reads every amount through it.
+		private static readonly System.Globalization.NumberFormatInfo CommaDecimal = new System.Globalization.NumberFormatInfo { NumberDecimalSeparator = ",", NumberGroupSeparator = "." };
+
 		internal static decimal ParseCommaDecimal(string value)
 		{
-			System.Globalization.NumberFormatInfo nfi = new System.Globalization.NumberFormatInfo();
-			nfi.NumberDecimalSeparator = ",";
-			nfi.NumberGroupSeparator = ".";
-			return decimal.Parse(value, nfi);
+			return decimal.Parse(value, CommaDecimal);
 		}
 
 		/// <summary>
