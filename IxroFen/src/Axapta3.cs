@@ -245,6 +245,13 @@ namespace IxroFen
 
 			}
 
+			if (FinancialPeriodTill == 0)
+			{
+
+				FinancialPeriodTill = 1;
+
+			}
+
 			if (FinancialPeriodTill > 12)
 			{
 
@@ -253,9 +260,10 @@ namespace IxroFen
 			}
 
 			// Builds day\month\year text for the query, with no zero padding. For example period 3
-			// of 2004 gives 01\3\2004 and 31\3\2004. Day 31 is used for every end month.
+			// of 2004 gives 01\3\2004 and 31\3\2004. The end day is the last day of the end month,
+			// 31 while no year is set (before the wizard's check step).
 			StartDate =	"01" +	"\\" + FinancialPeriodFrom.ToString() + "\\" + FinancialYearFrom.ToString();
-			EndDate =	"31" +	"\\" + FinancialPeriodTill.ToString() + "\\" + FinancialYearTill.ToString();
+			EndDate =	(FinancialYearTill > 0 ? DateTime.DaysInMonth(FinancialYearTill, FinancialPeriodTill) : 31).ToString() +	"\\" + FinancialPeriodTill.ToString() + "\\" + FinancialYearTill.ToString();
 
 			switch (CurrentTable)
 			{
@@ -312,11 +320,12 @@ namespace IxroFen
 
 		/// <summary>
 		/// Streams one mapped row per call and returns null once the primary record is exhausted.
-		/// The first call moves past the record positioned by ExecuteStmt, so that row is never
-		/// returned.
+		/// The first call reads the record positioned by ExecuteStmt; each later call moves on first.
 		/// </summary>
 		public DataRow[] GetNextRow()
 		{
+
+			bool firstRow = dtTable == null;
 
 			if (dtTable == null)
 			{
@@ -341,15 +350,18 @@ namespace IxroFen
 			{
 				// All cursors advance together, so %2 and %3 fields are read from the same step of
 				// the joined statement as %1.
-				record.Next() ;  
-				if (record2!=null) 
+				if (!firstRow)
 				{
-				record2.Next();
-				}
+					record.Next() ;  
+					if (record2!=null) 
+					{
+					record2.Next();
+					}
 
-				if (record3!=null) 
-				{
-				record3.Next();
+					if (record3!=null) 
+					{
+					record3.Next();
+					}
 				}
 
 				// Only the primary cursor decides the end; reaching it also drops the cached table
@@ -485,7 +497,7 @@ namespace IxroFen
 
 			// %2 and %3 are left-joined, so a supplier without a bank account or payment term
 			// still produces a row.
-			string strStmt = "SELECT * %2.ACCOUNTNUM %3.NUMOFDAYS FROM %1 LEFT JOIN ON %1.BANKACCOUNT = %2.ACCOUNTID LEFT JOIN ON %3.PAYMTERMID = %1.PAYTERMID";
+			string strStmt = "SELECT * FROM %1 OUTER JOIN %2 WHERE %1.BANKACCOUNT == %2.ACCOUNTID OUTER JOIN %3 WHERE %3.PAYMTERMID == %1.PAYTERMID";
 
 			objAxapta.ExecuteStmt(strStmt, record, record2, record3, null, null, null);
 			
@@ -518,7 +530,7 @@ namespace IxroFen
 			record3 = objAxapta.CreateRecord("PAYMTERM");
 			record3.Company = AdminCode;
 
-			string strStmt = "SELECT * %2.ACCOUNTNUM %3.NUMOFDAYS FROM %1 LEFT JOIN ON %1.BANKACCOUNT = %2.ACCOUNTID LEFT JOIN ON %3.PAYMTERMID = %1.PAYTERMID";
+			string strStmt = "SELECT * FROM %1 OUTER JOIN %2 WHERE %1.BANKACCOUNT == %2.ACCOUNTID OUTER JOIN %3 WHERE %3.PAYMTERMID == %1.PAYTERMID";
 
 			objAxapta.ExecuteStmt(strStmt, record, record2, record3, null, null, null);
 
@@ -572,7 +584,7 @@ namespace IxroFen
 
 			// The inner join drops tax codes that have no TAXDATA row. A code with several TAXDATA
 			// rows appears once for each of them.
-			string strStmt = "SELECT %1.TAXCODE, %1.TAXNAME, %2.TAXVALUE FROM %1  INNER JOIN %2 WHERE %1.TAXCODE = %2.TAXCODE";
+			string strStmt = "SELECT %1.TAXCODE, %1.TAXNAME, %2.TAXVALUE FROM %1 JOIN %2 WHERE %1.TAXCODE == %2.TAXCODE";
 
 			objAxapta.ExecuteStmt(strStmt, record, record2, null, null, null, null);
 
