@@ -295,6 +295,7 @@ public class OdbcPlugTests
                 "CREATE TABLE pub.grootboek(cdadmin text, grbreknr text, \"omschr-30\" text, cdreksrt text)",
                 "INSERT INTO pub.grootboek VALUES ('1','0100','Gebouwen','B'),('1','8000','Omzet','R'),('2','9000','Ander','A')",
                 "CREATE TABLE pub.crediteur" + string.Format(Relation, "cdcred"),
+                "INSERT INTO pub.crediteur VALUES ('1','C1','Leverancier','Dorp 7','1234 AB','Ede','NL1',14,'ADS=DorpHNR=7')",
                 "CREATE TABLE pub.debiteur" + string.Format(Relation, "cddeb"),
                 "INSERT INTO pub.debiteur VALUES ('1','D1','Klant','Kerkstraat 12','5678 CD','Breda','NL2',30,'ADS=KerkstraatHNR=12PCD=5678CDPLT=Breda')",
                 "CREATE TABLE pub.dagboek(cdadmin text, dagboek text, \"omschr-30\" text, cdsrtdagboek text, grbreknr text)",
@@ -339,6 +340,8 @@ public class OdbcPlugTests
             Assert.Equal(new[] { "1", "2" }, Column(t[Plug.Tables.Ledger], "LedgerTypeID"));
             Assert.Equal(new[] { "1", "2", "3", "4" }, Column(t[Plug.Tables.Journal], "JournalTypeID"));
             Assert.Equal("D1|Kerkstraat12|Breda", string.Join("|", t[Plug.Tables.Customer].Rows[0]["Code"], t[Plug.Tables.Customer].Rows[0]["Address"], t[Plug.Tables.Customer].Rows[0]["City"]));
+            // An address field that ends with its house number, with no tag after it.
+            Assert.Equal("C1|Dorp7", t[Plug.Tables.Supplier].Rows[0]["Code"] + "|" + t[Plug.Tables.Supplier].Rows[0]["Address"]);
             DataTable lm = t[Plug.Tables.LedgerMutation];
             Assert.Equal(new[] { "F1", "F1", "F1", "2023_MEM_8" }, Column(lm, "JournalEntryNumber"));
             Assert.Equal(new[] { "0", "0", "121", "5" }, Column(lm, "DebitAmount"));

@@ -520,7 +520,8 @@ namespace IxroFen
 
 		/// <summary>
 		/// Rebuilds the address from the tagged "adresdelen" field. The text after ADS= runs up to
-		/// the next tag, then the text after HNR= is appended with no separator. For example,
+		/// the next tag or the end, then the text after HNR= is appended with no separator (the end
+		/// of the field reads as a tag). For example,
 		/// "ADS=Main StHNR=12PCD=..." gives "Main St12".
 		/// </summary>
 		private DataRow CorrectCustomerSupplier(DataRow dr)
@@ -537,7 +538,7 @@ namespace IxroFen
 
 				while (iStartPos != -1)
 				{
-						string sCheck = sAddress.Substring(iStartPos, 4);
+						string sCheck = (sAddress + "ADS=").Substring(iStartPos, 4);
 						if ((sCheck != "ADS=") && (sCheck != "HNR=") && (sCheck != "PCD=") && (sCheck != "PLT="))
 						{
 								sCorrectAddress = sCorrectAddress + sAddress.Substring(iStartPos, 1);
@@ -557,7 +558,7 @@ namespace IxroFen
 
 				while (iStartPos != -1)
 				{
-						string sCheck = sAddress.Substring(iStartPos, 4);
+						string sCheck = (sAddress + "ADS=").Substring(iStartPos, 4);
 						if ((sCheck != "ADS=") && (sCheck != "HNR=") && (sCheck != "PCD=") && (sCheck != "PLT="))
 						{
 								sCorrectAddress = sCorrectAddress + sAddress.Substring(iStartPos, 1);
