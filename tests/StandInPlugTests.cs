@@ -173,6 +173,7 @@ public class StandInPlugTests
     // documents (BSTAT V). The plug joins its tables, makes journal codes per account type, strips leading
     // zeros, and writes the ledger mutations itself: the GLT0 opening balance as U4A and each
     // BSEG line of the days asked, signed, in the encrypted file of the table being exported.
+    // The open items come from BSIK and BSID, credit ones signed.
     [Fact]
     public void SapExportsItsBooksFromTableFiles()
     {
@@ -198,9 +199,12 @@ public class StandInPlugTests
             table("TGSBT", new[] { "SPRAS;GSBER;GTEXT", "E;0001;North" });
             table("T007S", new[] { "SPRAS;KALSM;MWSKZ;TEXT1", "E;TAXNL;A1;Output tax 21%", "E;TAXD;D1;Umsatzsteuer" });
             table("USR21", new[] { "BNAME;PERSNUMBER", "AUDIT;P1" });
-            table("ADRP", new[] { "PERSNUMBER;NAME_TEXT", "P1;Anna Audit" });
+            table("ADRP", new[] { "PERSNUMBER;NATION;NAME_TEXT", "P1;;Anna Audit", "P1;I;Anna Audit Intl" });
             table("USR11", new[] { "LANGU;PROFN;PTEXT", "E;Z_FI;Finance" });
             table("USR04", new[] { "BNAME;NRPRO;PROFS", "AUDIT;1;Z_FI" });
+            table("BSIK", new[] { "BUKRS;LIFNR;UMSKS;BELNR;BLDAT;DMBTR;XBLNR;MONAT;GJAHR;WAERS;WRBTR;SHKZG" });
+            table("BSID", new[] { "BUKRS;KUNNR;UMSKS;BELNR;BLDAT;DMBTR;XBLNR;MONAT;GJAHR;WAERS;WRBTR;SHKZG",
+                "1000;0000001000;;0100000001;20230301;121.00;INV-1;03;2023;EUR;121.00;S", "1000;0000001000;;0100000004;20230304;10.00;CN-1;03;2023;EUR;10.00;H" });
             table("GLT0", new[] { "BUKRS;RYEAR;RLDNR;RACCT;HSLVT;DRCRK", "1000;2023;00;0000140000;500.00;S", "1000;2023;00;0000140000;-200.00;H", "1000;2022;00;0000140000;900.00;S" });
             table("BKPF", new[] { "BUKRS;BELNR;GJAHR;BLART;BUDAT;BLDAT;CPUDT;MONAT;USNAM;XBLNR;BSTAT;TCODE",
                 "1000;0100000001;2023;DR;20230302;20230301;20230303;03;AUDIT;INV-1;;FB70",
@@ -265,6 +269,8 @@ public class StandInPlugTests
             Assert.Equal("Z_FI,Finance", Rows(t[Plug.Tables.UserGroup], "Code", "Name"));
             Assert.Equal("AUDIT,Z_FI", Rows(t[Plug.Tables.UserGroupUser], "Code", "Name"));
             Assert.Empty(t[Plug.Tables.LedgerMutation].Rows);
+            Assert.Empty(t[Plug.Tables.AccountsPayable].Rows);
+            Assert.Equal("1000,0100000001,01-03-2023,121.00 | 1000,0100000004,04-03-2023,-10.00", Rows(t[Plug.Tables.AccountsReceivable], "CustomerCode", "InvoiceNumber", "InvoiceDate", "OpenAmount"));
 
             string aac = Path.Combine(Global.ApplicationDataFolderTemp, "GLmutations.aac");
             new Zenrevex.InaCryptCompress.InaCryptCompress { Password = "DEFAULT_PASSWORD_PLACEHOLDER", CryptMode = Zenrevex.InaCryptCompress.CryptMode.cryptBlowfish,
@@ -278,6 +284,12 @@ public class StandInPlugTests
                 File.ReadAllLines(aac + ".csv"));
             Assert.Equal(new[] { "frmSAP" }, env.Dialogs);
             Assert.Empty(env.Messages);
+
+            // The SAP system gone during the export: each read says so and its table comes out empty.
+            Environment.SetEnvironmentVariable("SAP_TABLE_FOLDER", Path.Combine(env.Folder, "gone"));
+            foreach (Plug.Tables gone in new[] { Plug.Tables.Ledger, Plug.Tables.Journal, Plug.Tables.Customer, Plug.Tables.User })
+                Assert.Empty(PlugTestEnv.ReadTable(plug, gone).Rows);
+            Assert.Equal(7, env.Messages.Count);
         }
     }
 

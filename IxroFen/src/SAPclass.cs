@@ -599,6 +599,8 @@ namespace IxroFen
                 case Tables.User:
                 case Tables.UserGroup:
                 case Tables.UserGroupUser:
+                case Tables.AccountsPayable:
+                case Tables.AccountsReceivable:
                     break;
                 default:
                     return false;
@@ -733,6 +735,12 @@ namespace IxroFen
                 case Tables.UserGroupUser:
                     dt = GetUserGroupUsersList();
                     break;
+                case Tables.AccountsPayable:
+                    dt = GetAccountsPayableList();
+                    break;
+                case Tables.AccountsReceivable:
+                    dt = GetAccountsReceivableList();
+                    break;
                 default:
                     EOF = true;
                     return null;
@@ -820,6 +828,10 @@ namespace IxroFen
             EOF = true;
             DataTable dtT = GetJournalT003T();
             DataTable dt = GetJournalT003();
+            if (dtT == null || dt == null)
+            {
+                return null;
+            }
             DataSet ds = new DataSet();
             ds.Tables.Add(dtT);
             ds.Tables.Add(dt);
@@ -967,6 +979,10 @@ namespace IxroFen
             DataTable dtIDs = GetLedgerIDs();
             DataTable dtText = GetLedgerText();
             DataTable dtType = GetLedgerType();
+            if (dtIDs == null || dtText == null || dtType == null)
+            {
+                return null;
+            }
 
             DataSet ds = new DataSet();
             ds.Tables.Add(dtIDs);
@@ -1115,7 +1131,7 @@ namespace IxroFen
         /// <summary>
         /// Two steps: the customer numbers assigned to the company come from KNB1, then their
         /// master data from KNA1 in batches of SAPStepInterval numbers OR-ed together, which keeps
-        /// each WHERE clause short. Returns null when the company has no customers.
+        /// each WHERE clause short. Returns null when the company has no customers or the read fails.
         /// </summary>
         private DataTable GetCustomerList()
         {
@@ -1124,7 +1140,7 @@ namespace IxroFen
             EOF = true;
             ShowProgress("Collecting customers for selected company...", 0, 0);
             DataTable dtIDs = GetCustomerIds();
-            if (dtIDs.Rows.Count > 0)
+            if (dtIDs != null && dtIDs.Rows.Count > 0)
             {
                 try
                 {
@@ -1260,7 +1276,7 @@ namespace IxroFen
             EOF = true;
             ShowProgress("Collecting suppliers for selected company...", 0, 0);
             DataTable dtIDs = GetSupplierIds();
-            if (dtIDs.Rows.Count > 0)
+            if (dtIDs != null && dtIDs.Rows.Count > 0)
             {
                 try
                 {
@@ -1831,9 +1847,17 @@ namespace IxroFen
         {
             EOF = true;
             DataTable dtUsers = GetUserCodes();
+            if (dtUsers == null)
+            {
+                return null;
+            }
             dtUsers.Columns.Add("Name");
 
             Hashtable htNames = GetUserNames();
+            if (htNames == null)
+            {
+                return null;
+            }
             foreach (DataRow dr in dtUsers.Rows)
             {
                 if (htNames.ContainsKey(dr["PERSNUMBER"].ToString()))
@@ -1904,8 +1928,11 @@ namespace IxroFen
             Hashtable ht = new Hashtable();
             foreach (DataRow dr in dt.Rows)
             {
-                // Hashtable.Add throws if ADRP returns the same PERSNUMBER twice.
-                ht.Add(dr["PERSNUMBER"].ToString(), dr["NAME_TEXT"].ToString());
+                // A person with several address versions keeps the name of the first.
+                if (!ht.ContainsKey(dr["PERSNUMBER"].ToString()))
+                {
+                    ht.Add(dr["PERSNUMBER"].ToString(), dr["NAME_TEXT"].ToString());
+                }
             }
             return ht;
         }
@@ -2062,12 +2089,13 @@ namespace IxroFen
                 }
                 else
                 { //Exact match
+                    int Start = i;
                     try
                     {
                         // With precision 10 or more, a range is a run of consecutive numbers, for
-                        // example 100, 101, 102, with a gap starting a new range. If parsing fails
-                        // the loop is left with i unchanged, and the outer while runs again on the
-                        // same row.
+                        // example 100, 101, 102, with a gap starting a new range. A number that
+                        // does not parse ends the range, and as the first of one it is a range of
+                        // its own.
                         long BELNR = long.Parse(dtIDs.DefaultView[i]["BELNR"].ToString()) - 1;
                         while (i < dtIDs.DefaultView.Count && long.Parse(dtIDs.DefaultView[i]["BELNR"].ToString()) == BELNR + 1)
                         {
@@ -2081,7 +2109,14 @@ namespace IxroFen
                             i++;
                         } //while
                     }
-                    catch { } //Indien er geen documenten zijn
+                    catch //Indien er geen documenten zijn
+                    {
+                        if (i == Start)
+                        {
+                            htBELNR[First] = "";
+                            i++;
+                        }
+                    }
                 }
                 DataRow dr = dtBELNR.NewRow();
                 dr["First"] = First;
@@ -2635,6 +2670,10 @@ namespace IxroFen
 
             TimeSpan tsStart = new TimeSpan(DateTime.Now.Ticks);
             DataTable dtBalanceSheetLedgerItems = GetLedgerMutationsBalanceItems();
+            if (dtBalanceSheetLedgerItems == null)
+            {
+                return null;
+            }
             Hashtable htBalanceSheet = new Hashtable();
             foreach (DataRow dr in dtBalanceSheetLedgerItems.Rows)
             {
