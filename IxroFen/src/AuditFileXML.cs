@@ -1129,10 +1129,8 @@ namespace IxroFen
 						case "":
 						case " ":
 							dr.Delete();
-							// Delete on a row loaded by ReadXml marks it as Deleted, and the row
-							// keeps its place in the collection, so stepping i back makes the loop
-							// visit the same row again. Reading LedgerTypeID from a deleted row
-							// throws, so for a blank type the outcome depends on the row state.
+							// Rows loaded by ReadXml are Added, so Delete takes the row out of the
+							// collection and stepping i back makes the loop read the next row.
 							i--;
 							break;
 					}
