@@ -355,12 +355,12 @@ namespace IxroFen
 					record.Next() ;  
 					if (record2!=null) 
 					{
-					record2.Next();
+						record2.Next();
 					}
 
 					if (record3!=null) 
 					{
-					record3.Next();
+						record3.Next();
 					}
 				}
 
